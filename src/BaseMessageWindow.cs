@@ -1,0 +1,33 @@
+using UnityEngine;
+
+[RequireComponent(typeof(PlayMakerFSM))]
+[RequireComponent(typeof(Animation))]
+public abstract class BaseMessageWindow : MonoBehaviour
+{
+	public UILabel title;
+	public UILabel message;
+
+	protected PlayMakerFSM fsm;
+
+	/// <summary>
+	/// The same id passed to Show must be passed to Hide so the matching black panel is removed.
+	/// </summary>
+	private string id;
+
+	protected virtual void Awake () {
+		fsm = GetComponent<PlayMakerFSM> ();
+	}
+
+	public virtual void Open () {
+		// Time.time gives the key; two windows opened in the same frame share it.
+		id = Time.time.ToString ();
+
+		BlackPanelManager.Instance.Show(id);
+		fsm.SendEvent ("Open");
+	}
+
+	public virtual void Close () {
+		BlackPanelManager.Instance.Hide(id);
+		fsm.SendEvent ("Close");
+	}
+}

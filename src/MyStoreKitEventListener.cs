@@ -1,0 +1,7 @@
+/// <summary>
+/// Empty listener with no members.
+/// </summary>
+public class MyStoreKitEventListener : UnityEngine.MonoBehaviour
+{
+
+}
