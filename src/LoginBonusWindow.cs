@@ -24,7 +24,7 @@ public class LoginBonusWindow : BaseMessageWindow
 			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(
 				AnalysisManager.StringCategory.LOGIN,
 				AnalysisManager.StringAction.LOGIN_BONUS,
-				AnalysisManager.StringLabel.ITEM_SET + ":" + itemset.SetName);
+				AnalysisManager.StringLabel.ITEM_SET + ":" + itemset.SetName,1);
 		}
 		
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(
@@ -36,7 +36,7 @@ public class LoginBonusWindow : BaseMessageWindow
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(
 			AnalysisManager.StringCategory.LOGIN,
 			AnalysisManager.StringAction.LOGIN_BONUS,
-			AnalysisManager.StringLabel.COUNT + ":" + count);
+			AnalysisManager.StringLabel.COUNT + ":" + count,1);
 
 		if (gachaPoint > 0)
 		{

@@ -1126,7 +1126,7 @@ public class ModelPhotoSessionScene : BaseSceneObject {
             // it was.
             if (contents != null && contents.ContainsKey("money"))
             {
-                UserData user = SingletonMonoBehaviour<UserDataManager>.Instance.User;
+                TUser user = SingletonMonoBehaviour<UserDataManager>.Instance.User;
                 user.Money = int.Parse(contents["money"].ToString());
             }
             Positive();

@@ -259,7 +259,7 @@ public class ModelPresentScene : BaseSceneObject {
 		var messages = new List<UIMessageWindow.Message>();
 		var startMessages = generalMessages.FindAll(obj => obj.IsPresentStartMessage);
 		foreach (var message in MMessagePresent.GetGroupMessage(startMessages)) {
-			messages.Add(new UIMessageWindow.Message(message));
+			messages.Add(new UIMessageWindow.Message(message, false));
 		}
 		yield return StartCoroutine(ShowWindow(messages));
 		GoNext();
@@ -286,7 +286,7 @@ public class ModelPresentScene : BaseSceneObject {
 		var messages = new List<UIMessageWindow.Message>();
 		var endMessages = generalMessages.FindAll(obj => obj.IsPresentEndMessage);
 		foreach (var message in MMessagePresent.GetGroupMessage(endMessages)) {
-			messages.Add(new UIMessageWindow.Message(message));
+			messages.Add(new UIMessageWindow.Message(message, false));
 		}
 		yield return StartCoroutine(ShowWindow(messages));
 		GoNext();
@@ -475,7 +475,7 @@ public class ModelPresentScene : BaseSceneObject {
 		// メッセージを設定する
 		var messages = new List<UIMessageWindow.Message>();
 		foreach (var message in this.messages) {
-			messages.Add(new UIMessageWindow.Message(message));
+			messages.Add(new UIMessageWindow.Message(message, false));
 		}
 		// 表情を待ってからメッセージを出す
 		while (face != null && !face.IsOpen) {
@@ -545,7 +545,7 @@ public class ModelPresentScene : BaseSceneObject {
 		var messages = new List<UIMessageWindow.Message>();
 		var levelUpMessage = generalMessages.FindAll(obj => obj.IsPresentLevelUpMessage);
 		foreach (var message in MMessagePresent.GetGroupMessage(levelUpMessage)) {
-			messages.Add(new UIMessageWindow.Message(message));
+			messages.Add(new UIMessageWindow.Message(message, false));
 		}
 		yield return StartCoroutine(ShowWindow(messages));
 		face.Close();

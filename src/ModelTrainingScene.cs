@@ -332,12 +332,12 @@ public class ModelTrainingScene : BaseSceneObject
 		model.SetInfo(p);
 		model.EyeParam = 1;
 		model.EyeAnim = 1;
-		model.SetEyeAnimation(true, 1.5f);
+		model.SetEyeAnimation(true, 1.5f, 0.15f);
 		model.gameObject.SetActive(true);
 
         yield return new WaitForSeconds(1f);
 
-		AddMessage(new UIMessageWindow.Message(mes));
+		AddMessage(new UIMessageWindow.Message(mes, false));
 
         while (messageWindow != null && !messageWindow.IsFinished)
         {
@@ -492,7 +492,7 @@ public class ModelTrainingScene : BaseSceneObject
 			{
 				MMessageTraining m = trainginMessageList[Random.Range(0, trainginMessageList.Count)];
 				beforeVoiceId = m.VoiceId;
-				AddMessage(new UIMessageWindow.Message(m));
+				AddMessage(new UIMessageWindow.Message(m, false));
 			}
 		}
 		else
@@ -541,7 +541,7 @@ public class ModelTrainingScene : BaseSceneObject
 			{
 				MMessageTraining m = trainginMessageList[Random.Range(0, trainginMessageList.Count)];
 				beforeVoiceId = m.VoiceId;
-				AddMessage(new UIMessageWindow.Message(m));
+				AddMessage(new UIMessageWindow.Message(m, false));
 			}
 		}
 		else
@@ -829,7 +829,7 @@ public class ModelTrainingScene : BaseSceneObject
 			yield return null;
 		}
 
-		AddMessage(new UIMessageWindow.Message(mes));
+		AddMessage(new UIMessageWindow.Message(mes, false));
 
 		while (messageWindow != null && !messageWindow.IsFinished)
 		{

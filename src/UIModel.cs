@@ -187,10 +187,10 @@ public class UIModel : MonoBehaviour
             return;
         }
 
-        cheek.gameObject.SetActive(CheekParam > 0);
+        this.cheek.gameObject.SetActive(CheekParam > 0);
         // A part shows only when both its param and its frame are above 0.
-        eye.gameObject.SetActive(EyeParam > 0 && EyeAnim > 0);
-        mouth.gameObject.SetActive(MouthParam > 0 && MouthAnim > 0);
+        this.eye.gameObject.SetActive(EyeParam > 0 && EyeAnim > 0);
+        this.mouth.gameObject.SetActive(MouthParam > 0 && MouthAnim > 0);
 
         string body = this.parts.GetPath(MParts.Parts.body, 0, 0) + (isSmall ? "_s" : string.Empty);
         string cheek = this.parts.GetPath(MParts.Parts.cheek, 0, 0);

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Hands the store's answers on to the PurchaseManager state machine. A bought item's purchase is
+/// kept in EncryptPrefs ("receipt", "signature", "purchaseData") until the game server has
+/// verified it, so an interrupted purchase can be sent again.
+/// </summary>
+public class MyIABEventListener : MonoBehaviour
+{
+	void OnEnable()
+	{
+		GoogleIABManager.billingSupportedEvent += billingSupportedEvent;
+		GoogleIABManager.billingNotSupportedEvent += billingNotSupportedEvent;
+		GoogleIABManager.queryInventorySucceededEvent += queryInventorySucceededEvent;
+		GoogleIABManager.queryInventoryFailedEvent += queryInventoryFailedEvent;
+		GoogleIABManager.purchaseSucceededEvent += purchaseSucceededEvent;
+		GoogleIABManager.purchaseFailedEvent += purchaseFailedEvent;
+		GoogleIABManager.consumePurchaseSucceededEvent += consumePurchaseSucceededEvent;
+		GoogleIABManager.consumePurchaseFailedEvent += consumePurchaseFailedEvent;
+	}
+
+	void OnDisable()
+	{
+		GoogleIABManager.billingSupportedEvent -= billingSupportedEvent;
+		GoogleIABManager.billingNotSupportedEvent -= billingNotSupportedEvent;
+		GoogleIABManager.queryInventorySucceededEvent -= queryInventorySucceededEvent;
+		GoogleIABManager.queryInventoryFailedEvent -= queryInventoryFailedEvent;
+		GoogleIABManager.purchaseSucceededEvent -= purchaseSucceededEvent;
+		GoogleIABManager.purchaseFailedEvent -= purchaseFailedEvent;
+		GoogleIABManager.consumePurchaseSucceededEvent -= consumePurchaseSucceededEvent;
+		GoogleIABManager.consumePurchaseFailedEvent -= consumePurchaseFailedEvent;
+	}
+
+	void billingSupportedEvent()
+	{
+		SingletonMonoBehaviour<PurchaseManager>.Instance.Positive();
+	}
+
+	void billingNotSupportedEvent(string error)
+	{
+		Debug.LogError("billingNotSupportedEvent: " + error);
+		SingletonMonoBehaviour<PurchaseManager>.Instance.Negative();
+	}
+
+	void queryInventorySucceededEvent(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
+	{
+		SingletonMonoBehaviour<PurchaseManager>.Instance.Positive();
+	}
+
+	void queryInventoryFailedEvent(string error)
+	{
+		Debug.LogError("queryInventoryFailedEvent: " + error);
+		SingletonMonoBehaviour<PurchaseManager>.Instance.Negative();
+	}
+
+	/// <summary>
+	/// The purchase is stored before the game server is asked, then consumed at the store so it
+	/// can be bought again; the stored receipt is what stands for it until the server adds the
+	/// money.
+	/// </summary>
+	void purchaseSucceededEvent(GooglePurchase purchase)
+	{
+		EncryptPrefs.Set("receipt", purchase.originalJson);
+		EncryptPrefs.Set("signature", purchase.signature);
+		EncryptPrefs.Set("purchaseData", purchase.originalJson);
+		GoogleIAB.consumeProduct(purchase.productId);
+		SingletonMonoBehaviour<PurchaseManager>.Instance.Positive();
+	}
+
+	void purchaseFailedEvent(string error)
+	{
+		Debug.LogError("purchaseFailedEvent: " + error);
+		SingletonMonoBehaviour<PurchaseManager>.Instance.Negative();
+	}
+
+	void consumePurchaseSucceededEvent(GooglePurchase purchase)
+	{
+		SingletonMonoBehaviour<PurchaseManager>.Instance.ConsumeOK();
+	}
+
+	void consumePurchaseFailedEvent(string error)
+	{
+		Debug.LogError("consumePurchaseFailedEvent: " + error);
+		SingletonMonoBehaviour<PurchaseManager>.Instance.ConsumeNG();
+	}
+}

@@ -1,0 +1,154 @@
+// Stand-in for the Unity player: boots the game, runs its frames, shows the screen and takes taps and touches.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class Player
+{
+	const float Frame = 1f / 60f;
+	static string serverUrl;
+
+	/// <summary>Starts the game afresh: the server stand-in (once), the boot objects, then the Title level.</summary>
+	public static void Boot()
+	{
+		Engine.Reset();
+		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null) {
+			serverUrl = GameServerHost.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
+		}
+		Engine.LevelBuilder = Levels.Build;
+		Levels.Boot();
+		Engine.Frame();
+	}
+
+	/// <summary>Runs frames for that much game time.</summary>
+	public static void Wait(float seconds)
+	{
+		for (float t = 0; t < seconds; t += Frame) {
+			Engine.Frame();
+		}
+	}
+
+	/// <summary>Runs frames until the condition holds or the game time runs out; tells whether it held.</summary>
+	public static bool WaitFor(Func<bool> condition, float seconds = 30f)
+	{
+		for (float t = 0; t < seconds; t += Frame) {
+			if (condition()) {
+				return true;
+			}
+			Engine.Frame();
+		}
+		return condition();
+	}
+
+	public static string PathOf(GameObject go)
+	{
+		var path = go.name;
+		for (var t = go.transform.parent; t != null; t = t.parent) {
+			path = t.gameObject.name + "/" + path;
+		}
+		return path;
+	}
+
+	/// <summary>The active object with that path, or whose path ends with it.</summary>
+	public static GameObject Find(string nameOrPath)
+	{
+		var active = Engine.Objects.Where(go => go.activeInHierarchy).ToList();
+		return active.FirstOrDefault(go => PathOf(go) == nameOrPath)
+			?? active.FirstOrDefault(go => ("/" + PathOf(go)).EndsWith("/" + nameOrPath));
+	}
+
+	/// <summary>What the screen holds: each active object that shows something or takes a tap.</summary>
+	public static string Show()
+	{
+		var sb = new StringBuilder();
+		foreach (var go in Engine.Objects.Where(o => o.activeInHierarchy)) {
+			var parts = new List<string>();
+			foreach (var c in go.GetComponents<Component>()) {
+				var b = c as Behaviour;
+				if (b != null && !b.enabled) {
+					continue;
+				}
+				if (c is UILabel label && !string.IsNullOrEmpty(label.text)) {
+					parts.Add("label \"" + label.text.Replace("\n", "\\n") + "\"");
+				} else if (c is UISprite sprite && !string.IsNullOrEmpty(sprite.spriteName)) {
+					parts.Add("sprite " + sprite.spriteName);
+				} else if (c is UITexture texture && texture.mainTexture != null) {
+					parts.Add("texture " + texture.mainTexture.name);
+				} else if (c is PlayMakerFSM fsm && fsm.ActiveStateName != "") {
+					parts.Add("state " + fsm.ActiveStateName);
+				}
+				if (c is MonoBehaviour && c.GetType().Assembly != typeof(Engine).Assembly) {
+					var taps = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+						.Where(m => m.Name.StartsWith("OnClick") && m.GetParameters().Length == 0)
+						.Select(m => m.Name).Distinct();
+					if (taps.Any()) {
+						parts.Add(c.GetType().Name + "[" + string.Join(" ", taps) + "]");
+					}
+				}
+			}
+			if (parts.Count > 0) {
+				sb.AppendLine(PathOf(go) + "  " + string.Join("  ", parts));
+			}
+		}
+		return sb.ToString();
+	}
+
+	/// <summary>Sends NGUI's click (or the message named) to the active object; false when there is none.</summary>
+	public static bool Tap(string nameOrPath, string message = "OnClick")
+	{
+		var go = Find(nameOrPath);
+		if (go == null) {
+			return false;
+		}
+		go.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+		Engine.Frame();
+		return true;
+	}
+
+	/// <summary>One finger down and up at a screen point.</summary>
+	public static void Touch(float x, float y)
+	{
+		Drag(x, y, x, y, 1);
+	}
+
+	/// <summary>One finger from one point to another over some frames.</summary>
+	public static void Drag(float x1, float y1, float x2, float y2, int steps = 10)
+	{
+		var last = new Vector2(x1, y1);
+		Feed(new Touch(0, last, Vector2.zero, TouchPhase.Began));
+		for (int i = 1; i <= steps; i++) {
+			var p = Vector2.Lerp(new Vector2(x1, y1), new Vector2(x2, y2), (float)i / steps);
+			Feed(new Touch(0, p, p - last, TouchPhase.Moved));
+			last = p;
+		}
+		Feed(new Touch(0, last, Vector2.zero, TouchPhase.Ended));
+		Input.SetTouches();
+	}
+
+	/// <summary>Two fingers about a centre, their distance going from one value to another.</summary>
+	public static void Pinch(float x, float y, float from, float to, int steps = 10)
+	{
+		var c = new Vector2(x, y);
+		Vector2 a = c - new Vector2(from / 2, 0), b = c + new Vector2(from / 2, 0);
+		Feed(new Touch(0, a, Vector2.zero, TouchPhase.Began), new Touch(1, b, Vector2.zero, TouchPhase.Began));
+		for (int i = 1; i <= steps; i++) {
+			var d = Mathf.Lerp(from, to, (float)i / steps) / 2;
+			Vector2 na = c - new Vector2(d, 0), nb = c + new Vector2(d, 0);
+			Feed(new Touch(0, na, na - a, TouchPhase.Moved), new Touch(1, nb, nb - b, TouchPhase.Moved));
+			a = na;
+			b = nb;
+		}
+		Feed(new Touch(0, a, Vector2.zero, TouchPhase.Ended), new Touch(1, b, Vector2.zero, TouchPhase.Ended));
+		Input.SetTouches();
+	}
+
+	static void Feed(params Touch[] touches)
+	{
+		Input.SetTouches(touches);
+		Engine.Frame();
+	}
+}
