@@ -47,8 +47,9 @@ public static class Levels
 		{ "CommonButton.container", "Animation" },
 	};
 
-	/// <summary>What the default cannot know: sizes of component arrays ("Class.field" -> size).</summary>
+	/// <summary>What the default cannot know: sizes of component arrays ("Class.field" -> size); items are named 1, 2, ...</summary>
 	static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int> {
+		{ "TitleLoadingScene.voiceButtons", 3 },
 	};
 
 	public static void Boot()
@@ -150,7 +151,7 @@ public static class Levels
 				} else if (f.FieldType.IsArray && ArraySizes.TryGetValue(key, out var size)) {
 					var items = Array.CreateInstance(f.FieldType.GetElementType(), size);
 					for (int i = 0; i < size; i++) {
-						items.SetValue(Child(parent, f.Name + i, f.FieldType.GetElementType(), key, depth), i);
+						items.SetValue(Child(parent, (i + 1).ToString(), f.FieldType.GetElementType(), key, depth), i);
 					}
 					f.SetValue(target, items);
 				} else if (!f.FieldType.IsArray) {
