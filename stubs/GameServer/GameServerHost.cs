@@ -17,6 +17,9 @@ public static class GameServerHost
 	/// <summary>The server's clock (play point recovery, daily limits, login bonus, token expiry).</summary>
 	public static Func<DateTimeOffset> Clock = () => DateTimeOffset.UtcNow;
 
+	/// <summary>The API routes asked for, in order (lock State while reading).</summary>
+	public static readonly List<string> Requests = new List<string>();
+
 	static readonly object gate = new object();
 	static HttpListener listener;
 	static string baseUrl;
@@ -128,7 +131,8 @@ public static class GameServerHost
 		Reply reply;
 		lock (State)
 		{
-			reply = Api.Handle(State, path.Substring(5).Trim('/'), ParseForm(body), baseUrl);
+			Requests.Add(path.Substring(5).Trim('/'));
+			reply = Api.Handle(State, Requests[Requests.Count - 1], ParseForm(body), baseUrl);
 		}
 		Write(ctx, reply.Code, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(reply.Body.ToJsonString(options)));
 	}

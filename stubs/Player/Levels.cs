@@ -136,7 +136,7 @@ public static class Levels
 	{
 		for (var t = type; t != null && t.Assembly == Game; t = t.BaseType) {
 			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.IsNotSerialized) {
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) {
 					continue;
 				}
 				var key = t.Name + "." + f.Name;
@@ -145,7 +145,7 @@ public static class Levels
 					continue;
 				}
 				if (Prefabs.TryGetValue(key, out var prefabType)) {
-					var prefab = Engine.NewPrefab(f.Name);
+					var prefab = Engine.NewPrefab(prefabType);
 					var pc = Add(prefab, Game.GetType(prefabType), depth + 1);
 					f.SetValue(target, f.FieldType == typeof(GameObject) ? prefab : (object)pc);
 				} else if (f.FieldType.IsArray && ArraySizes.TryGetValue(key, out var size)) {
@@ -173,7 +173,7 @@ public static class Levels
 			}
 			return type == typeof(GameObject) ? go : (object)go.transform;
 		}
-		if (type.Assembly == Game && type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type)
+		if (type.Assembly == Game && type.IsClass && type.IsDefined(typeof(SerializableAttribute)) && !typeof(Delegate).IsAssignableFrom(type)
 				&& type.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth) {
 			var value = Activator.CreateInstance(type);
 			Wire(value, type, NewObject(name, parent).transform, depth + 1);

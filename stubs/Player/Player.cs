@@ -21,7 +21,7 @@ public static class Player
 		}
 		Engine.LevelBuilder = Levels.Build;
 		Levels.Boot();
-		Engine.Frame();
+		Wait(0.1f);
 	}
 
 	/// <summary>Runs frames for that much game time.</summary>
