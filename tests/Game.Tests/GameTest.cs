@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,11 +10,28 @@ public abstract class GameTest
 {
 	protected GameTest()
 	{
-		NewInstall();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
 	}
 
-	protected static void NewInstall()
+	/// <summary>Boots and taps start on the title, until the next level is loaded.</summary>
+	protected static void StartGame()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		Player.Boot();
+		Assert.True(Player.Tap("titleButton"));
+		Assert.True(Player.WaitFor(() => Application.loadedLevelName != "Title"));
+	}
+
+	/// <summary>A player who has done the tutorial, started again: on Top. Returns the player's server state.</summary>
+	protected static PlayerState ReachTop()
+	{
+		StartGame();
+		PlayerState player;
+		lock (GameServerHost.State) {
+			player = GameServerHost.State.Players[UserDataManager.Instance.User.PlayerId];
+			player.TutorialFlg = 1;
+		}
+		StartGame();
+		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Top"));
+		return player;
 	}
 }

@@ -15,10 +15,8 @@ public class TitleTests : GameTest
 	[Fact]
 	public void NewPlayerStartSignsUpAndLoadsTheMasterData()
 	{
-		Player.Boot();
 		int signins = Count("signin");
-		Assert.True(Player.Tap("titleButton"));
-		Assert.True(Player.WaitFor(() => Application.loadedLevelName != "Title"));
+		StartGame();
 
 		int id = UserDataManager.Instance.User.PlayerId;
 		Assert.True(id > 0);
@@ -37,15 +35,11 @@ public class TitleTests : GameTest
 	[Fact]
 	public void SecondStartLogsInWithoutSigningUpOrReadingTables()
 	{
-		Player.Boot();
-		Player.Tap("titleButton");
-		Assert.True(Player.WaitFor(() => Application.loadedLevelName != "Title"));
+		StartGame();
 		int id = UserDataManager.Instance.User.PlayerId;
 		int signins = Count("signin"), logins = Count("login"), reads = Count("master/read");
 
-		Player.Boot();
-		Player.Tap("titleButton");
-		Assert.True(Player.WaitFor(() => Application.loadedLevelName != "Title"));
+		StartGame();
 		Assert.Equal(id, UserDataManager.Instance.User.PlayerId);
 		Assert.Equal(signins, Count("signin"));
 		Assert.Equal(logins + 1, Count("login"));
@@ -68,9 +62,7 @@ public class TitleTests : GameTest
 	[Fact]
 	public void UnauthorizedRequestLogsInAgainAndIsSentAgain()
 	{
-		Player.Boot();
-		Player.Tap("titleButton");
-		Assert.True(Player.WaitFor(() => Application.loadedLevelName != "Title"));
+		StartGame();
 		UserDataManager.Instance.User.LoginToken = "stale";
 		int logins = Count("login");
 		string money = null;
