@@ -187,8 +187,8 @@ public abstract class BaseSceneManager : MonoBehaviour
 
 	/// <summary>
 	/// The window sends the entered text to this object's InputName, which hands it to okAction.
-	/// The window has no cancel button and no button labels, so cancelAction and the labels go
-	/// unused.
+	/// A window closed without a text (its cancel) runs cancelAction. The window has no button
+	/// labels, so the labels go unused.
 	/// </summary>
 	public InputNameWindow OpenInputMessageWindow(string title, string message, Action<string> okAction, Action cancelAction, string okLabel, string cancelLabel)
 	{
@@ -197,7 +197,21 @@ public abstract class BaseSceneManager : MonoBehaviour
 		window.message.text = message;
 		inputAction = okAction;
 		window.SetInfo(gameObject);
+		StartCoroutine(WaitInputClosed(window, cancelAction));
 		return window;
+	}
+
+	private IEnumerator WaitInputClosed(InputNameWindow window, Action cancelAction)
+	{
+		while (window != null) {
+			yield return null;
+		}
+		if (inputAction != null) {
+			inputAction = null;
+			if (cancelAction != null) {
+				cancelAction();
+			}
+		}
 	}
 
 	private void InputName(string value)

@@ -577,7 +577,7 @@ public class ModelPresentScene : BaseSceneObject {
 		SingletonMonoBehaviour<TouchManager>.Instance.WaitTouchEnable();
 		string title = "データロードエラー";
 		string message = "データの読み込みに失敗しました\nタイトルに戻りますがよろしいですか？";
-        ShopSceneManager.Instance.OpenDoubleMessageWindow(title, message,
+        ModelSceneManager.Instance.OpenDoubleMessageWindow(title, message,
 		                                                  delegate() {
                                                             SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SoundManager.SEPath.CLICK);
 															Positive();

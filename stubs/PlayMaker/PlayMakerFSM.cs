@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -167,7 +168,7 @@ public class PlayMakerFSM : MonoBehaviour
 		}
 	}
 
-	/// <summary>Calls On<State> (or <State>, or the method of a `call` action) on the owner, runs the state's actions; FINISHED follows when all of them are done.</summary>
+	/// <summary>Calls On<State> (or <State>, or the method of a `call` action, with its arguments) on the owner, runs the state's actions; FINISHED follows when all of them are done.</summary>
 	void Enter(Run r, string state)
 	{
 		r.state = state;
@@ -176,8 +177,9 @@ public class PlayMakerFSM : MonoBehaviour
 		Type type = r.owner.GetType();
 		r.graph.actions.TryGetValue(state, out List<string[]> actions);
 		string[] call = actions?.Find(a => a[0] == "call");
-		MethodInfo m = call != null ? Engine.FindMethod(type, call[1], 0) : Engine.FindMethod(type, "On" + state, 0) ?? Engine.FindMethod(type, state, 0);
-		if (m != null && Engine.Invoke(r.owner, m, null) is IEnumerator routine && id == r.entry)
+		MethodInfo m = call != null ? Engine.FindMethod(type, call[1], call.Length - 2) : Engine.FindMethod(type, "On" + state, 0) ?? Engine.FindMethod(type, state, 0);
+		object[] args = call == null || m == null ? null : m.GetParameters().Select((p, i) => Convert.ChangeType(call[i + 2], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+		if (m != null && Engine.Invoke(r.owner, m, args) is IEnumerator routine && id == r.entry)
 		{
 			r.pending++;
 			r.owner.StartCoroutine(Track(r, routine, id));

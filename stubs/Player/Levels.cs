@@ -33,6 +33,13 @@ public static class Levels
 		{ "TutorialManager.characterMessageWindowPrefab", "CharacterMessageWindow" },
 		{ "TutorialManager.messageWindowPrefab", "UIMessageWindow" },
 		{ "PurchaseManager.windowPrefab", "PurchaseConfirmWindow" },
+		{ "ModelTrainingScene.panelPrefab", "UITrainingPanel" },
+		{ "ModelTrainingScene.comboPrefab", "UICombo" },
+		{ "ModelTrainingScene.messageWindowPrefab", "UIMessageWindow" },
+		{ "ModelPresentScene.messageWindowPrefab", "UIMessageWindow" },
+		{ "ModelPresentScene.presentWindowPrefab", "PresentSelectWindow" },
+		{ "ModelPresentScene.presentConfirmWindowPrefab", "PresentConfirmWindow" },
+		{ "PresentSelectWindow.prefab", "UIPresentButton" },
 	};
 
 	/// <summary>Fields a prefab left empty, for the code to fill when it runs.</summary>
@@ -178,6 +185,9 @@ public static class Levels
 			var value = Activator.CreateInstance(type);
 			Wire(value, type, NewObject(name, parent).transform, depth + 1);
 			return value;
+		}
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) {
+			return Activator.CreateInstance(type); // a serialized list starts empty
 		}
 		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
 			return null;

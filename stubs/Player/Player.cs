@@ -109,6 +109,17 @@ public static class Player
 		return true;
 	}
 
+	/// <summary>Types into the label of an input field, as the device's keyboard did; false when there is none.</summary>
+	public static bool Type(string nameOrPath, string text)
+	{
+		var label = Find(nameOrPath)?.GetComponent<UILabel>();
+		if (label == null) {
+			return false;
+		}
+		label.text = text;
+		return true;
+	}
+
 	/// <summary>One finger down and up at a screen point.</summary>
 	public static void Touch(float x, float y)
 	{

@@ -8,7 +8,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Player.Boot();
-		Console.WriteLine("ready: show, tap <name or path> [message], touch x y, drag x1 y1 x2 y2, pinch x y from to, wait <seconds>, quit");
+		Console.WriteLine("ready: show, tap <name or path> [message], type <label> <text>, touch x y, drag x1 y1 x2 y2, pinch x y from to, wait <seconds>, quit");
 		string line;
 		while ((line = Console.ReadLine()) != null) {
 			var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -24,6 +24,11 @@ public static class Program
 			case "tap":
 				if (words.Length < 2 || !Player.Tap(words[1], words.Length > 2 ? words[2] : "OnClick")) {
 					Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : ""));
+				}
+				break;
+			case "type" when words.Length >= 3:
+				if (!Player.Type(words[1], string.Join(" ", words.Skip(2)))) {
+					Console.WriteLine("no active label " + words[1]);
 				}
 				break;
 			case "touch" when n.Length >= 2:
