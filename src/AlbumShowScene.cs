@@ -309,7 +309,8 @@ public class AlbumShowScene : BaseSceneObject
 	 * */
 	private void OnCheckFirstVisit()
 	{
-		// No args marks the first visit. The header and footer are hidden for it.
+		// No args marks the first visit. The header and footer are shown at once for it; back from
+		// a photo they slide in.
 		if(args == null)
 		{
 			Positive();
@@ -1128,8 +1129,6 @@ public class AlbumShowScene : BaseSceneObject
 	{
 		foreach(UIAlbum ui in pageList)
 		{
-			// Recomputed on every pass, so only a decrement made on the last object survives the
-			// loop.
 			MaxPage = Mathf.CeilToInt(photoData.Count / 2f);
 			
 			// ページ番号　上下２枚
@@ -1156,7 +1155,6 @@ public class AlbumShowScene : BaseSceneObject
 					
 					if(pageNum < 0)
 					{
-						--MaxPage;
 						ui.gameObject.SetActive(false);
 						
 						continue;

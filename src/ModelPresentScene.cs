@@ -193,13 +193,15 @@ public class ModelPresentScene : BaseSceneObject {
 			// The step is also at least one hundredth of the current level's span, so a small gift
 			// on a wide level still moves visibly.
 			add = Mathf.Max(add, this.currentLevel.NextIntimacyPoint / 100);
-			// The final step is trimmed to land exactly on the target, and the state machine is
-			// advanced in the same frame so the gauge stops adding.
+			// The final step is trimmed to land exactly on the target; once there, the state machine
+			// is advanced in the same frame so the gauge stops adding.
 			if (add + CurrentIntimacyPoint >= afterIntimacyPoint) {
 				add = afterIntimacyPoint - CurrentIntimacyPoint;
-				GoNext();
 			}
 			CurrentIntimacyPoint += add;
+			if (CurrentIntimacyPoint == afterIntimacyPoint) {
+				GoNext();
+			}
 			
 			// currentLevel was captured before the add, so a rise here means this step crossed a
 			// level boundary.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Manager of the Model level: the model's profile and actions and the scenes reached from there.
+/// Manager of the Model level: the model list, a model's profile and actions and the scenes reached from there.
 /// It also shows the model's face and the sliding result banners over the scenes.
 /// </summary>
 public class ModelSceneManager : BaseSceneManager
@@ -14,6 +14,7 @@ public class ModelSceneManager : BaseSceneManager
     /// </summary>
     public enum SceneName
     {
+        ModelDefaultScene,
         ModelActionSelectScene,
         ModelSituationSelectScene,
         ModelCutSelectScene,
@@ -53,18 +54,9 @@ public class ModelSceneManager : BaseSceneManager
         get { return (int)(Time.realtimeSinceStartup - sceneStartTime); }
     }
 
-    /// <summary>
-    /// The model list the level opened with is not in the source, so the level opens on the profile
-    /// of the first model the player has unlocked.
-    /// </summary>
     public override Scene DefaultScene
     {
-        get
-        {
-            Dictionary<string, object> args = new Dictionary<string, object>();
-            args["character_id"] = TCharacter.UnlockedCharacterIds[0];
-            return new Scene(SceneName.ModelActionSelectScene.ToString(), args);
-        }
+        get { return new Scene(SceneName.ModelDefaultScene.ToString(), null); }
     }
 
     protected override void Awake()

@@ -55,16 +55,14 @@ public class MyIABEventListener : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The purchase is stored before the game server is asked, then consumed at the store so it
-	/// can be bought again; the stored receipt is what stands for it until the server adds the
-	/// money.
+	/// The purchase is stored before the game server is asked; PurchaseManager consumes it at the
+	/// store once the server has verified it, and the stored receipt stands for it until then.
 	/// </summary>
 	void purchaseSucceededEvent(GooglePurchase purchase)
 	{
 		EncryptPrefs.Set("receipt", purchase.originalJson);
 		EncryptPrefs.Set("signature", purchase.signature);
 		EncryptPrefs.Set("purchaseData", purchase.originalJson);
-		GoogleIAB.consumeProduct(purchase.productId);
 		SingletonMonoBehaviour<PurchaseManager>.Instance.Positive();
 	}
 

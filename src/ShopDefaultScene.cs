@@ -237,6 +237,7 @@ public class ShopDefaultScene : BaseSceneObject
 			SingletonMonoBehaviour<PlayerDataSynchronizer>.Instance.AddRequest(
 				(string success)=>{ 
 					//Gachaポイント更新
+					SingletonMonoBehaviour<PlayerDataSynchronizer>.Instance.ParsePlayerJsonData(success, APIManager.PlayerDatas.GACHA_POINT, APIManager.PlayerDatas.MONEY);
 					SingletonMonoBehaviour<Header>.Instance.Refresh();
 					ShopSceneManager.Instance.gachaPoint.Refresh();
 					GoNext();

@@ -25,8 +25,8 @@ public class UIAlbum : MonoBehaviour
 		public TPhoto photo;
 	}
 
-	public Photo above = new Photo();
-	public Photo below = new Photo();
+	public Photo above;
+	public Photo below;
 
 	public void SetMessage(GameObject target, string onClickPhoto, string onClickDelete, string onClickShare, string onClickReward, string onClickFavorite)
 	{

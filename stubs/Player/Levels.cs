@@ -8,7 +8,7 @@ using UnityEngine;
 
 public static class Levels
 {
-	const int MaxDepth = 4;
+	const int MaxDepth = 5;
 	static readonly Assembly Game = Assembly.Load("Game");
 
 	/// <summary>The persistent objects of the Title scene, under Common (which keeps itself across loads).</summary>
@@ -33,6 +33,14 @@ public static class Levels
 		{ "TutorialManager.characterMessageWindowPrefab", "CharacterMessageWindow" },
 		{ "TutorialManager.messageWindowPrefab", "UIMessageWindow" },
 		{ "PurchaseManager.windowPrefab", "PurchaseConfirmWindow" },
+		{ "PurchaseItemWindow.prefab", "CommonTextButton" },
+		{ "LoginBonusManager.windowPref", "LoginBonusWindow" },
+		{ "TopDefaultScene.prefab", "UIEventButton" },
+		{ "TopDefaultScene.pagerPrefab", "UIPagePoint" },
+		{ "AlbumShowScene.pagePrefab", "UIAlbum" },
+		{ "AlbumShowScene.gachaResultWindowPrefab", "GachaResultWindow" },
+		{ "AlbumShowScene.pagingWindowPrefab", "PagingWindow" },
+		{ "AlbumOtherDataScene.btnPrefab", "UIOtherPhotoData" },
 		{ "ModelTrainingScene.panelPrefab", "UITrainingPanel" },
 		{ "ModelTrainingScene.comboPrefab", "UICombo" },
 		{ "ModelTrainingScene.messageWindowPrefab", "UIMessageWindow" },
@@ -40,11 +48,33 @@ public static class Levels
 		{ "ModelPresentScene.presentWindowPrefab", "PresentSelectWindow" },
 		{ "ModelPresentScene.presentConfirmWindowPrefab", "PresentConfirmWindow" },
 		{ "PresentSelectWindow.prefab", "UIPresentButton" },
+		{ "ModelSceneManager.facePrefab", "UIFace" },
+		{ "ModelDefaultScene.prefab", "UIModelSelectButton" },
+		{ "ModelSituationSelectScene.prefab", "UISituationPage" },
+		{ "ModelCutSelectScene.prefab", "UICutPage" },
+		{ "ShopItemScene.prefab", "UIShopItemPage" },
+		{ "ShopItemScene.windowPrefab", "ShopItemBuyWindow" },
+		{ "UIShopItemPage.prefab", "UIShopItemButton" },
+		{ "ShopGachaListScene.prefab", "UIGachaCategoryButton" },
+		{ "ShopGachaDetailScene.prefab", "UIGachaCategorySelectButton" },
+		{ "ShopGachaAnimationScene.windowPrefab", "GachaResultWindow" },
+		{ "GachaResultWindow.prefab", "UIGachaResultItem" },
+		{ "ModelPhotoSessionScene.messageWindowPrefab", "UIMessageWindow" },
+		{ "ModelPhotoSessionScene.dkdkEffectPrefab", "HeartBeat" },
+		{ "ModelPhotoSessionScene.memoryByWindowPrefab", "MemoryBuyWindow" },
+		{ "ModelPhotoSessionScene.shopItemBuyWindowPrefab", "ShopItemBuyWindow" },
+		{ "ModelPhotoSessionScene.helpWindowPrefab", "PhotoSessionHelpWindow" },
+		{ "ModelPhotoSessionScene.photoSessionTipsPref", "UITexture" },
+		{ "ModelPhotoSessionScene.statePrefab", "UIPhotoSessionState" },
+		{ "UIMoodManager.prefab", "UIMoodTarget" },
+		{ "UICritical.prefab", "UISprite" },
 	};
 
 	/// <summary>Fields a prefab left empty, for the code to fill when it runs.</summary>
 	static readonly HashSet<string> Empty = new HashSet<string> {
 		"TutorialManager.characterWindow", "TutorialManager.messageWindow",
+		"ModelPhotoSessionScene.messageWindow", "ModelPhotoSessionScene.dkdkEffect", "UIMoodManager.photoSession", "UIMoodTarget.photoSession",
+		"ModelPresentScene.lse",
 	};
 
 	/// <summary>What the default cannot know: components a prefab gave an object beside the one its field names
@@ -52,6 +82,53 @@ public static class Levels
 	static readonly Dictionary<string, string> Extras = new Dictionary<string, string> {
 		{ "TouchManager", "BoxCollider" },
 		{ "CommonButton.container", "Animation" },
+		{ "TopDefaultScene.grid", "UIScrollView,UIWrapContent,UICenterOnChild" },
+		{ "UIPagePoint", "UISprite" },
+		{ "CommonButton.button", "UISprite,BoxCollider" },
+		{ "ShopItemScene.grid", "UIScrollView" },
+		{ "ShopGachaAnimationScene", "Animation" },
+		{ "AlbumShowScene.grid", "UIScrollView" },
+		{ "AlbumOtherDataScene.grid", "UIScrollView" },
+		{ "ModelSituationSelectScene.grid", "UIScrollView" },
+		{ "ModelCutSelectScene.grid", "UIScrollView" },
+		{ "ModelPhotoSessionScene.imgShot", "UIButton" },
+		{ "ModelTrainingScene.frame", "UISprite" },
+		{ "ModelTrainingScene.bar", "UIWidget" },
+	};
+
+	/// <summary>What the default cannot know: values a prefab set on a field's component ("Class.field" -> "member=value").</summary>
+	static readonly Dictionary<string, string> Values = new Dictionary<string, string> {
+		{ "AlbumShowScene.grid", "cellWidth=640" },
+		{ "UIPhotoSession.imgBackground", "width=4096,height=4096" },
+	};
+
+	/// <summary>What the default cannot know: where the scene put a field's object ("Class.field" -> the field, or "" for the
+	/// component's own object, it sits under; a dotted field reaches into the field's component).</summary>
+	static readonly Dictionary<string, string> Parents = new Dictionary<string, string> {
+		{ "ModelPhotoSessionScene.moodManager", "photoSession" },
+		{ "ModelPhotoSessionScene.moodManager.center", "" },
+		{ "UICut.lblUnlock", "objLock" },
+		{ "AlbumShowScene.lblPage", "objPager" },
+		{ "AlbumShowScene.btnRight", "objPager" },
+		{ "AlbumShowScene.btnLeft", "objPager" },
+		{ "UIAlbum.above.uiPhoto", "above.obj" },
+		{ "UIAlbum.above.lblNo", "above.obj" },
+		{ "UIAlbum.above.lblDate", "above.obj" },
+		{ "UIAlbum.above.lblPoint", "above.obj" },
+		{ "UIAlbum.above.objFavorite", "above.obj" },
+		{ "UIAlbum.above.btnDelete", "above.obj" },
+		{ "UIAlbum.above.btnShare", "above.obj" },
+		{ "UIAlbum.above.btnReward", "above.obj" },
+		{ "UIAlbum.above.btnFavorite", "above.obj" },
+		{ "UIAlbum.below.uiPhoto", "below.obj" },
+		{ "UIAlbum.below.lblNo", "below.obj" },
+		{ "UIAlbum.below.lblDate", "below.obj" },
+		{ "UIAlbum.below.lblPoint", "below.obj" },
+		{ "UIAlbum.below.objFavorite", "below.obj" },
+		{ "UIAlbum.below.btnDelete", "below.obj" },
+		{ "UIAlbum.below.btnShare", "below.obj" },
+		{ "UIAlbum.below.btnReward", "below.obj" },
+		{ "UIAlbum.below.btnFavorite", "below.obj" },
 	};
 
 	/// <summary>What the default cannot know: sizes of component arrays ("Class.field" -> size); items are named 1, 2, ...</summary>
@@ -119,12 +196,25 @@ public static class Levels
 			go.AddComponent<PlayMakerFSM>();
 		}
 		if (Extras.TryGetValue(type.Name, out var extra)) {
-			Add(go, Type.GetType("UnityEngine." + extra + ", Stubs"), MaxDepth);
+			foreach (var e in extra.Split(',')) {
+				Add(go, Type.GetType("UnityEngine." + e + ", Stubs") ?? Type.GetType(e + ", Stubs"), MaxDepth);
+			}
 		}
 		if (depth < MaxDepth) {
 			Wire(c, c.GetType(), c.transform, depth);
 		}
+		foreach (var p in Parents.Where(p => p.Key.StartsWith(type.Name + "."))) {
+			Of(c, p.Key.Substring(type.Name.Length + 1)).parent = Of(c, p.Value);
+		}
 		return c;
+	}
+
+	static Transform Of(object o, string path)
+	{
+		foreach (var name in path.Split('.', StringSplitOptions.RemoveEmptyEntries)) {
+			o = o.GetType().GetField(name).GetValue(o);
+		}
+		return o is GameObject go ? go.transform : ((Component)o).transform;
 	}
 
 	static bool HasGraph(Type type)
@@ -153,7 +243,7 @@ public static class Levels
 				}
 				if (Prefabs.TryGetValue(key, out var prefabType)) {
 					var prefab = Engine.NewPrefab(prefabType);
-					var pc = Add(prefab, Game.GetType(prefabType), depth + 1);
+					var pc = Add(prefab, Game.GetType(prefabType) ?? Type.GetType(prefabType + ", Stubs"), depth + 1);
 					f.SetValue(target, f.FieldType == typeof(GameObject) ? prefab : (object)pc);
 				} else if (f.FieldType.IsArray && ArraySizes.TryGetValue(key, out var size)) {
 					var items = Array.CreateInstance(f.FieldType.GetElementType(), size);
@@ -176,7 +266,7 @@ public static class Levels
 		if (type == typeof(GameObject) || type == typeof(Transform)) {
 			var go = NewObject(name, parent);
 			if (Extras.TryGetValue(key, out var extra)) {
-				Add(go, Type.GetType("UnityEngine." + extra + ", Stubs"), MaxDepth);
+				Add(go, Type.GetType("UnityEngine." + extra + ", Stubs") ?? Type.GetType(extra + ", Stubs"), MaxDepth);
 			}
 			return type == typeof(GameObject) ? go : (object)go.transform;
 		}
@@ -192,6 +282,18 @@ public static class Levels
 		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
 			return null;
 		}
-		return Add(NewObject(name, parent), type, depth + 1);
+		var c = Add(NewObject(name, parent), type, depth + 1);
+		if (c != null && Extras.TryGetValue(key, out var more)) {
+			foreach (var e in more.Split(',')) {
+				Add(c.gameObject, Type.GetType("UnityEngine." + e + ", Stubs") ?? Type.GetType(e + ", Stubs"), MaxDepth);
+			}
+		}
+		if (c != null && Values.TryGetValue(key, out var set)) {
+			foreach (var pair in set.Split(',')) {
+				var member = type.GetField(pair.Split('=')[0]);
+				member.SetValue(c, Convert.ChangeType(pair.Split('=')[1], member.FieldType));
+			}
+		}
+		return c;
 	}
 }

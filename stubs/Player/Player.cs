@@ -53,15 +53,23 @@ public static class Player
 		return path;
 	}
 
-	/// <summary>The active object with that path, or whose path ends with it.</summary>
+	/// <summary>The active object with that path, or whose path ends with it; "path#n" takes the n-th of objects named
+	/// alike (in the order `show` lists them).</summary>
 	public static GameObject Find(string nameOrPath)
 	{
 		var active = Engine.Objects.Where(go => go.activeInHierarchy).ToList();
-		return active.FirstOrDefault(go => PathOf(go) == nameOrPath)
-			?? active.FirstOrDefault(go => ("/" + PathOf(go)).EndsWith("/" + nameOrPath));
+		int hash = nameOrPath.LastIndexOf('#'), n;
+		if (hash < 1 || !int.TryParse(nameOrPath.Substring(hash + 1), out n)) {
+			n = 1;
+			hash = nameOrPath.Length;
+		}
+		var path = nameOrPath.Substring(0, hash);
+		return active.Where(go => PathOf(go) == path).Skip(n - 1).FirstOrDefault()
+			?? active.Where(go => ("/" + PathOf(go)).EndsWith("/" + path)).Skip(n - 1).FirstOrDefault();
 	}
 
-	/// <summary>What the screen holds: each active object that shows something or takes a tap.</summary>
+	/// <summary>What the screen holds: each active object that shows something or carries the game's components
+	/// (with the taps they take).</summary>
 	public static string Show()
 	{
 		var sb = new StringBuilder();
@@ -85,9 +93,7 @@ public static class Player
 					var taps = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 						.Where(m => m.Name.StartsWith("OnClick") && m.GetParameters().Length == 0)
 						.Select(m => m.Name).Distinct();
-					if (taps.Any()) {
-						parts.Add(c.GetType().Name + "[" + string.Join(" ", taps) + "]");
-					}
+					parts.Add(c.GetType().Name + (taps.Any() ? "[" + string.Join(" ", taps) + "]" : ""));
 				}
 			}
 			if (parts.Count > 0) {

@@ -1,14 +1,82 @@
 using System;
+using Microsoft.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
 public class TopTests : GameTest
 {
-	[Fact]
-	public void Explore()
+	/// <summary>A player past the tutorial (set up on the server first) started again: on Top.</summary>
+	static PlayerState Top(Action<PlayerState> setUp)
 	{
-		ReachTop();
-		Player.Wait(5);
-		System.IO.File.WriteAllText("/tmp/work-top/show.txt", Player.Show());
+		StartGame();
+		PlayerState player;
+		lock (GameServerHost.State) {
+			player = GameServerHost.State.Players[UserDataManager.Instance.User.PlayerId];
+			player.TutorialFlg = 1;
+			setUp(player);
+		}
+		StartGame();
+		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Top"));
+		return player;
+	}
+
+	static bool Ready()
+	{
+		GameObject top = Player.Find("Top/TopDefaultScene");
+		return top != null && top.GetComponent<PlayMakerFSM>().ActiveStateName == "Ready";
+	}
+
+	[Fact]
+	public void TopShowsTheNoticeAndBannersWithTheStoreReadyAndABannerLoadsItsScene()
+	{
+		Top(p => { });
+		Assert.True(Player.WaitFor(() => Player.Show().Contains("LoginBonusWindow(Clone)")));
+		Player.Tap("LoginBonusWindow(Clone)", "OnClickWindow");
+		Assert.True(Player.WaitFor(Ready));
+		Assert.True(Player.WaitFor(() => Player.Show().Contains("grid/UIEventButton(Clone)/imgBackground  texture event01")));
+		Assert.Contains("info/lblTitle  label \"お知らせ\"", Player.Show());
+		Assert.True(PurchaseManager.Instance.IsReady);
+
+		Player.Tap("UIEventButton(Clone)");
+		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Shop"));
+	}
+
+	[Fact]
+	public void LoginBonusGrantsItsItemSetOnceADay()
+	{
+		PlayerState player = Top(p => p.BonusCount = 1); // the seed's second day: item set 1, a stamina drink
+		Assert.True(Player.WaitFor(() => Player.Show().Contains("LoginBonusWindow(Clone)")));
+		Assert.Contains("label \"スタミナドリンク\"", Player.Show());
+		Assert.Contains("label \"2日連続ログイン中\"", Player.Show());
+		int drinks = TItem.RecoveryItemNum;
+		Player.Tap("LoginBonusWindow(Clone)", "OnClickWindow");
+		Assert.True(Player.WaitFor(Ready));
+		Assert.Equal(drinks + 1, TItem.RecoveryItemNum);
+
+		StartGame();
+		Assert.True(Player.WaitFor(Ready));
+		Assert.DoesNotContain("LoginBonusWindow", Player.Show());
+		Assert.Equal(drinks + 1, TItem.RecoveryItemNum);
+		Assert.Equal(2, player.BonusCount);
+	}
+
+	[Fact]
+	public void NoticeShownIsTheNewestInItsPeriodForThisPlatform()
+	{
+		Top(p => { });
+		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		using (var db = new SqliteConnection("Data Source=" + Application.persistentDataPath + "/md.db")) {
+			db.Open();
+			var add = db.CreateCommand();
+			add.CommandText = "INSERT INTO info VALUES (2, 'android', '', $n - 100, $n + 1000, 2), (3, 'later', '', $n + 500, $n + 1000, 0),"
+				+ " (4, 'ios', '', $n - 50, $n + 1000, 1), (5, 'over', '', $n - 20, $n - 10, 0)";
+			add.Parameters.AddWithValue("$n", now);
+			add.ExecuteNonQuery();
+		}
+		StartGame();
+		Assert.True(Player.WaitFor(() => Player.Show().Contains("LoginBonusWindow(Clone)") || Ready()));
+		Player.Tap("LoginBonusWindow(Clone)", "OnClickWindow");
+		Assert.True(Player.WaitFor(Ready));
+		Assert.Contains("info/lblTitle  label \"android\"", Player.Show());
 	}
 }

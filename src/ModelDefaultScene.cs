@@ -1,0 +1,111 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/*
+ * モデル選択シーン
+ * モデル->プロフィール
+ */
+public class ModelDefaultScene : BaseSceneObject
+{
+    private PlayMakerFSM fsm;
+    private List<UIModelSelectButton> buttonList = new List<UIModelSelectButton>();
+
+    public GameObject prefab;
+    public UIGrid grid;
+
+    private int characterId;
+
+    /// <summary>
+    /// The model list is the level's first screen, so there is nothing to go back to.
+    /// </summary>
+    public override bool IsBackEnable
+    {
+        get
+        {
+            return false;
+        }
+    }
+
+    private bool IsReady
+    {
+        get
+        {
+            return fsm.ActiveStateName.Equals("Ready");
+        }
+    }
+
+    private void Awake()
+    {
+        fsm = GetComponent<PlayMakerFSM>();
+    }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        SingletonMonoBehaviour<Header>.Instance.IsBackEnable = false;
+        SingletonMonoBehaviour<Header>.Instance.IsNormal = true;
+        SingletonMonoBehaviour<Header>.Instance.SetHeader(Header.HeaderText.MODEL);
+        SingletonMonoBehaviour<Header>.Instance.Refresh();
+        SingletonMonoBehaviour<Header>.Instance.Show(false);
+        SingletonMonoBehaviour<Footer>.Instance.Show(false);
+    }
+
+    /// <summary>
+    /// One button per unlocked model, in the order of the user data.
+    /// </summary>
+    private void InitSceneObject()
+    {
+        List<int> ids = TCharacter.UnlockedCharacterIds;
+        for (int i = 0; i < ids.Count; i++)
+        {
+            UIModelSelectButton button = GetUIButton(buttonList, i, grid.gameObject, prefab);
+            button.SetInfo(TCharacter.Get(ids[i]));
+            button.SetMessage(gameObject, "OnClickModelSelectButton");
+        }
+        grid.Reposition();
+
+        // The footer tab that loaded the level turned touch off.
+        SingletonMonoBehaviour<TouchManager>.Instance.WaitTouchEnable();
+        GoNext();
+    }
+
+    private void OnClickModelSelectButton(UIModelSelectButton button)
+    {
+        if (!IsReady) { return; }
+
+        characterId = button.character.CharacterId;
+        SingletonMonoBehaviour<AnalysisManager>.Instance.CharacterSelect(button.character);
+        GoNext();
+    }
+
+    /// <summary>
+    /// The profile opens once its background is loaded.
+    /// </summary>
+    private IEnumerator Preload()
+    {
+        var id = Time.realtimeSinceStartup.ToString();
+        SingletonMonoBehaviour<BlackPanelManager>.Instance.Show(id);
+
+        ModelActionSelectScene.PreloadTexture(characterId);
+        while (!ModelActionSelectScene.IsPreloadFinished(characterId))
+        {
+            yield return null;
+        }
+
+        SingletonMonoBehaviour<BlackPanelManager>.Instance.Hide(id);
+        GoNext();
+    }
+
+    private void GoActionSelectScene()
+    {
+        var nextArgs = new Dictionary<string, object>();
+        nextArgs["character_id"] = characterId;
+        ModelSceneManager.Instance.LoadScene(ModelSceneManager.SceneName.ModelActionSelectScene, nextArgs);
+    }
+
+    private void GoNext()
+    {
+        fsm.SendEvent("GO_NEXT");
+    }
+}
