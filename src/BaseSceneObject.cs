@@ -74,6 +74,14 @@ public abstract class BaseSceneObject : MonoBehaviour
 		window.SetInfo(gameObject, "OnClickPurchaseItemButton");
 	}
 
+	/// <summary>
+	/// PurchaseItemWindow's product tap, the message OnClickChargeButton names: the confirm window.
+	/// </summary>
+	void OnClickPurchaseItemButton(MPurchaseItems item)
+	{
+		SingletonMonoBehaviour<PurchaseManager>.Instance.ShowConfrimWindow(item);
+	}
+
 	public virtual void OnClickHelpButton()
 	{
 	}

@@ -1558,6 +1558,7 @@ public class ModelPhotoSessionScene : BaseSceneObject {
             SingletonMonoBehaviour<Common>.Instance.CurrentSceneManager.OpenSingleMessageWindow(title, message, () =>
             {
                 SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SoundManager.SEPath.CLICK);
+                Negative();
             }, "OK");
             return;	
         }

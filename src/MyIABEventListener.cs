@@ -43,8 +43,17 @@ public class MyIABEventListener : MonoBehaviour
 		SingletonMonoBehaviour<PurchaseManager>.Instance.Negative();
 	}
 
+	/// <summary>
+	/// The store's prices are kept for the products, as the purchase window and the receipt check read them.
+	/// </summary>
 	void queryInventorySucceededEvent(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
 	{
+		foreach (GoogleSkuInfo sku in skus) {
+			MPurchaseItems item = MPurchaseItems.Find(i => i.ProductId == sku.productId);
+			if (item != null && !string.IsNullOrEmpty(sku.price)) {
+				item.Price = int.Parse(System.Text.RegularExpressions.Regex.Replace(sku.price, "[^0-9]", string.Empty));
+			}
+		}
 		SingletonMonoBehaviour<PurchaseManager>.Instance.Positive();
 	}
 

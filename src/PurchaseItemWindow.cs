@@ -3,8 +3,8 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Lists the store's GT products that are in their sale period. Tapping one tells the target (if
-/// it has the method) and opens PurchaseManager's confirm window for that product.
+/// Lists the store's GT products that are in their sale period. Tapping one tells the target,
+/// whose receiver opens PurchaseManager's confirm window for that product.
 /// </summary>
 public class PurchaseItemWindow : BaseMessageWindow {
 
@@ -51,7 +51,6 @@ public class PurchaseItemWindow : BaseMessageWindow {
 		if (target != null) {
 			target.SendMessage (messageName, item, SendMessageOptions.DontRequireReceiver);
 		}
-		SingletonMonoBehaviour<PurchaseManager>.Instance.ShowConfrimWindow (item);
 		Close ();
 	}
 

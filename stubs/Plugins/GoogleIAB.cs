@@ -4,6 +4,8 @@ using System.Collections.Generic;
 
 public static class GoogleIAB
 {
+	/// <summary>The store's price list for the game's products.</summary>
+	static readonly Dictionary<string, string> prices = new Dictionary<string, string> { ["gt_100"] = "¥120", ["gt_550"] = "¥600" };
 	static readonly List<GooglePurchase> owned = new List<GooglePurchase>();
 	static GooglePurchase reported;
 	static bool setUp;
@@ -27,7 +29,7 @@ public static class GoogleIAB
 		List<GoogleSkuInfo> details = new List<GoogleSkuInfo>();
 		foreach (string sku in skus)
 		{
-			details.Add(new GoogleSkuInfo(sku));
+			details.Add(new GoogleSkuInfo(sku, prices.GetValueOrDefault(sku)));
 		}
 		CallbackQueue.Post(() => GoogleIABManager.QueryInventorySucceeded(purchases, details));
 	}

@@ -3,8 +3,12 @@ public class GoogleSkuInfo
 {
 	public string productId { get; set; }
 
-	public GoogleSkuInfo(string productId)
+	/// <summary>The price as the store formats it, e.g. "¥120".</summary>
+	public string price { get; set; }
+
+	public GoogleSkuInfo(string productId, string price)
 	{
 		this.productId = productId;
+		this.price = price;
 	}
 }

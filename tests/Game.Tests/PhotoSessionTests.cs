@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,24 +7,31 @@ public class PhotoSessionTests : GameTest
 {
 	const int CutId = 11001;
 
-	/// <summary>A player past the tutorial, on Model, in the session of cut 11001 as ModelCutSelectScene.GoPhotoSessionScene
-	/// starts it (after its ActionCutStart); played with a steady hand (no camera shake).</summary>
+	/// <summary>A player past the tutorial with cut 11001 unlocked, in its session as the player starts it: the Model tab,
+	/// the model, the photo session, the situation, the cut, "yes" (ActionCutStart); played with a steady hand (no shake).</summary>
 	static ModelPhotoSessionScene Enter(out PlayerState player)
 	{
 		player = ReachTop();
 		lock (GameServerHost.State) {
 			player.Cuts[CutId] = 1;
 		}
-		Common.Instance.Load("Model");
-		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Model" && ModelSceneManager.Instance.CurrentSceneObject != null));
-		MCut cut = MCut.Find(c => c.Id == CutId);
-		ModelSceneManager.Instance.LoadScene(ModelSceneManager.SceneName.ModelPhotoSessionScene, new Dictionary<string, object> {
-			{ "cut", cut }, { "situation", cut.Situation }, { "preloader", null }, { "bt", "TYPE_1" } });
-		var scene = Object.FindObjectOfType<ModelPhotoSessionScene>();
-		Assert.True(Player.WaitFor(() => State(scene) == "Ready"));
+		StartGame();
+		TapUntil("Footer", () => Application.loadedLevelName == "Model", "OnClickModel");
+		TapUntil("UIModelSelectButton(Clone)", () => Player.Find("ModelActionSelectScene") != null);
+		TapUntil("ModelActionSelectScene", () => Player.Find("UISituationPage(Clone)/right") != null, "OnClickPhotoSessionButton");
+		TapUntil("UISituationPage(Clone)/right", () => Player.Find("UICutPage(Clone)/left") != null);
+		TapUntil("UICutPage(Clone)/left", () => Player.Find("DoubleMessageWindow(Clone)") != null);
+		var scene = ModelSceneManager.Instance.GetComponentsInChildren<ModelPhotoSessionScene>(true)[0];
+		TapUntil("DoubleMessageWindow(Clone)", () => scene.gameObject.activeSelf && State(scene) == "Ready", "OnClickLeft");
 		scene.photoSession.positionAmount = 0f;
 		scene.photoSession.rotationAmount = 0f;
 		return scene;
+	}
+
+	/// <summary>Taps (where the screen takes it) until the condition holds.</summary>
+	static void TapUntil(string path, System.Func<bool> done, string message = "OnClick")
+	{
+		Assert.True(Player.WaitFor(() => done() || Player.Tap(path, message) && false));
 	}
 
 	static string State(ModelPhotoSessionScene scene)
@@ -56,6 +62,9 @@ public class PhotoSessionTests : GameTest
 	public void SessionShotsReachCutEndWithPhotosAndPose()
 	{
 		var scene = Enter(out PlayerState player);
+		lock (GameServerHost.State) {
+			Assert.Equal(80, player.PlayPoint);
+		}
 		var ps = scene.photoSession;
 		Player.Pinch(320, 480, 100, 400);
 		Assert.True(ps.scale >= ModelPhotoSessionScene.MOOD_SCALE);

@@ -107,8 +107,11 @@ public class TrainingPresentTests : GameTest
 		Assert.True(Player.WaitFor(() => State("ModelPresentScene") == "LevelUpWait"));
 		Assert.True(Player.WaitFor(() => Player.Show().Contains("slideTexture  texture alert_levelup")));
 		Assert.Equal("02", Text("ModelPresentScene/lblLevel"));
-		// The level-up holds for 2 s of real time, so the limit in game time is long.
-		Assert.True(Player.WaitFor(() => Player.Find("SingleMessageWindow(Clone)") != null, 600));
+		// The level-up holds for 2 s of real time (Time.realtimeSinceStartup), however fast the frames run.
+		var end = System.DateTime.UtcNow.AddSeconds(20);
+		while (!Player.WaitFor(() => Player.Find("SingleMessageWindow(Clone)") != null, 1) && System.DateTime.UtcNow < end) {
+		}
+		Assert.NotNull(Player.Find("SingleMessageWindow(Clone)"));
 		Assert.Contains("・水野あおい", Player.Show());
 		Assert.Contains(2, TCharacter.UnlockedCharacterIds);
 		Player.Tap("SingleMessageWindow(Clone)");

@@ -23,7 +23,8 @@ public class TutorialTests : GameTest
 	{
 		Tap("UIModelSelectButton(Clone)");
 		Tap("ModelActionSelectScene", "OnClickPhotoSessionButton");
-		Tap("UISituationPage(Clone)/left");
+		Assert.True(Player.WaitFor(() => Object.FindObjectOfType<ModelSituationSelectScene>()?.GetComponent<PlayMakerFSM>().ActiveStateName == "Ready", 10f));
+		Tap("UISituationPage(Clone)/left"); // only the tutorial's situation 2 can be chosen
 		Assert.Contains("ModelSituationSelectScene", Player.Show());
 		Tap("UISituationPage(Clone)/right");
 		// Nothing in the short tutorial unlocks cut 11001 (the player has no funds either): the test unlocks it.
@@ -77,29 +78,5 @@ public class TutorialTests : GameTest
 		Assert.True(Player.WaitFor(() => Application.loadedLevelName != "Title", 30f));
 		Assert.Equal("Model", Application.loadedLevelName);
 		Assert.Equal(3, TutorialManager.Instance.Step);
-	}
-
-	[Fact]
-	public void ScratchCharacterWindow()
-	{
-		StartGame();
-		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Model", 30f));
-		var w = TutorialManager.Instance.GetCharacterWindow();
-		var fsm = w.GetComponent<PlayMakerFSM>();
-		var log = new System.Text.StringBuilder();
-		bool ran = false;
-		var m2 = new CharacterMessageWindow.Message("second", "", false);
-		m2.SetButtonAction(() => { log.AppendLine("yes"); w.Close(); }, null);
-		var m1 = new CharacterMessageWindow.Message("first line here");
-		m1.SetButtonAction(() => { ran = true; w.AddMessage(m2); });
-		w.AddMessages(m1);
-		log.AppendLine(fsm.ActiveStateName);
-		w.Open();
-		Player.Wait(0.1f); log.AppendLine(fsm.ActiveStateName + " " + w.message.text);
-		fsm.SendEvent("CLICK"); log.AppendLine(fsm.ActiveStateName + " " + w.message.text);
-		Player.Wait(0.1f); fsm.SendEvent("CLICK"); log.AppendLine(fsm.ActiveStateName + " " + ran);
-		Player.Wait(3f); log.AppendLine(fsm.ActiveStateName + " " + w.message.text + " " + w.lblPositive.text);
-		fsm.SendEvent("CLICK_LEFT"); Player.Wait(0.5f); log.AppendLine((w == null) + "");
-		System.IO.File.WriteAllText("/tmp/t14/cw.txt", log.ToString());
 	}
 }
