@@ -90,9 +90,12 @@ public static class Player
 					parts.Add("state " + fsm.ActiveStateName);
 				}
 				if (c is MonoBehaviour && c.GetType().Assembly != typeof(Engine).Assembly) {
-					var taps = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-						.Where(m => m.Name.StartsWith("OnClick") && m.GetParameters().Length == 0)
-						.Select(m => m.Name).Distinct();
+					var taps = new List<string>();
+					for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType) {
+						taps.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+							.Where(m => m.Name.StartsWith("OnClick") && m.GetParameters().Length == 0 && !taps.Contains(m.Name))
+							.Select(m => m.Name));
+					}
 					parts.Add(c.GetType().Name + (taps.Any() ? "[" + string.Join(" ", taps) + "]" : ""));
 				}
 			}
