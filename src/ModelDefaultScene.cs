@@ -52,6 +52,22 @@ public class ModelDefaultScene : BaseSceneObject
     }
 
     /// <summary>
+    /// The master data is loaded first, as the other levels' first screens do: a tutorial resumed
+    /// at its Model save point comes here straight from the title.
+    /// </summary>
+    private IEnumerator OnLoadMasterData()
+    {
+        SingletonMonoBehaviour<MasterDataUpdater>.Instance.Skip();
+        yield return new WaitForSeconds(0.1f);
+        SingletonMonoBehaviour<MasterDataManager>.Instance.LoadAll();
+        while (!SingletonMonoBehaviour<MasterDataManager>.Instance.IsLoadComplete)
+        {
+            yield return null;
+        }
+        GoNext();
+    }
+
+    /// <summary>
     /// One button per unlocked model, in the order of the user data.
     /// </summary>
     private void InitSceneObject()

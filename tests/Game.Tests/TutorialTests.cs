@@ -78,5 +78,6 @@ public class TutorialTests : GameTest
 		Assert.True(Player.WaitFor(() => Application.loadedLevelName != "Title", 30f));
 		Assert.Equal("Model", Application.loadedLevelName);
 		Assert.Equal(3, TutorialManager.Instance.Step);
+		Assert.True(Player.WaitFor(() => Player.Show().Contains("UIModelSelectButton(Clone)/lblName  label \"桜井ひより\""), 10f));
 	}
 }
