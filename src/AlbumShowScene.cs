@@ -309,8 +309,7 @@ public class AlbumShowScene : BaseSceneObject
 	 * */
 	private void OnCheckFirstVisit()
 	{
-		// No args marks the first visit. The header and footer are shown at once for it; back from
-		// a photo they slide in.
+		// No args marks the first visit. The header and footer are hidden for it.
 		if(args == null)
 		{
 			Positive();
