@@ -93,7 +93,7 @@ public static class Player
 					var taps = new List<string>();
 					for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType) {
 						taps.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-							.Where(m => m.Name.StartsWith("OnClick") && m.GetParameters().Length == 0 && !taps.Contains(m.Name))
+							.Where(m => m.Name.StartsWith("OnClick") && m.GetParameters().Length <= 1 && !taps.Contains(m.Name))
 							.Select(m => m.Name));
 					}
 					parts.Add(c.GetType().Name + (taps.Any() ? "[" + string.Join(" ", taps) + "]" : ""));
