@@ -53,7 +53,8 @@ public class ModelDefaultScene : BaseSceneObject
 
     /// <summary>
     /// The master data is loaded first, as the other levels' first screens do: a tutorial resumed
-    /// at its Model save point comes here straight from the title.
+    /// at its Model save point comes here straight from the title. In the tutorial the level opens
+    /// the photo session of the tutorial cut instead of the model list.
     /// </summary>
     private IEnumerator OnLoadMasterData()
     {
@@ -63,6 +64,17 @@ public class ModelDefaultScene : BaseSceneObject
         while (!SingletonMonoBehaviour<MasterDataManager>.Instance.IsLoadComplete)
         {
             yield return null;
+        }
+        if (SingletonMonoBehaviour<TutorialManager>.Instance.IsTutorial)
+        {
+            // The tutorial plays its cut at once; the session's _LoadTexture hides this cover.
+            SingletonMonoBehaviour<SceneCover>.Instance.Show("ModelScene1");
+            var nextArgs = new Dictionary<string, object>();
+            nextArgs["cut"] = MCut.Find(obj => obj.Id == TutorialManager.CUT_ID);
+            nextArgs["preloader"] = null;
+            nextArgs["bt"] = UIBurst.GetRandomBurstType().ToString();
+            ModelSceneManager.Instance.LoadScene(ModelSceneManager.SceneName.ModelPhotoSessionScene, nextArgs);
+            yield break;
         }
         GoNext();
     }

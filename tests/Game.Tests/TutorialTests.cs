@@ -17,48 +17,34 @@ public class TutorialTests : GameTest
 		Player.Wait(0.5f);
 	}
 
-	/// <summary>From the Model scene of save point 2 through the cut select into the photo session of cut 11001,
-	/// then its end: help 05 opens.</summary>
-	static void PlayTheSession()
+	/// <summary>Save point 2 opens the session of the tutorial cut itself, with no tap on a model, a situation or a cut.</summary>
+	static void ReachTheSession()
 	{
-		Tap("UIModelSelectButton(Clone)");
-		Tap("ModelActionSelectScene", "OnClickPhotoSessionButton");
-		Assert.True(Player.WaitFor(() => Object.FindObjectOfType<ModelSituationSelectScene>()?.GetComponent<PlayMakerFSM>().ActiveStateName == "Ready", 10f));
-		Tap("UISituationPage(Clone)/left"); // only the tutorial's situation 2 can be chosen
-		Assert.Contains("ModelSituationSelectScene", Player.Show());
-		Tap("UISituationPage(Clone)/right");
-		// Nothing in the short tutorial unlocks cut 11001 (the player has no funds either): the test unlocks it.
-		UserDataManager.Instance.UnlockedCut.Add(new TUnlockedCut { CutId = TutorialManager.CUT_ID });
-		Tap("UICutPage(Clone)/left");
-		Tap("DoubleMessageWindow(Clone)", "OnClickLeft");
-		for (int i = 0; i < 4; i++) {
-			Tap("PhotoSessionHelpWindow(Clone)", "OnClickNext");
-		}
-		Tap("PhotoSessionHelpWindow(Clone)", "OnClickClose");
-		Tap("SingleMessageWindow(Clone)");
-		Tap("ModelPhotoSessionScene", "OnClickBackButton");
-		Tap("DoubleMessageWindow(Clone)", "OnClickLeft");
-		Assert.True(Player.WaitFor(() => Player.Show().Contains("texture 05"), 10f));
+		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Model", 30f));
+		Assert.True(Player.WaitFor(() => Player.Show().Contains("PhotoSessionHelpWindow(Clone)/lblPage"), 20f));
+		Assert.Contains("imgBackground  texture cut_11001", Player.Show());
+		Assert.Contains("lblMemory  label \"00 / 24\"", Player.Show());
+		Assert.Equal(2, UserDataManager.Instance.User.SavePoint);
 	}
 
 	[Fact]
-	public void NewPlayerStartPlaysTheOpeningThenSavePointTwoLoadsModel()
+	public void NewPlayerPlaysTheOpeningAndTheTutorialCutThenTheNextStartGoesToTop()
 	{
 		StartGame();
 		Assert.Equal("Tutorial", Application.loadedLevelName);
 		Assert.True(Player.WaitFor(() => Player.Show().Contains("今日はよろしくね"), 20f));
-		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Model", 20f));
-		Assert.Equal(2, UserDataManager.Instance.User.SavePoint);
-		Assert.Equal(3, TutorialManager.Instance.Step);
-	}
-
-	[Fact]
-	public void FinishingSendsTutorialEndAndTheNextStartGoesToTop()
-	{
-		StartGame();
-		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Model", 30f));
-		PlayTheSession();
+		ReachTheSession();
+		for (int i = 0; i < 4; i++) {
+			Tap("PhotoSessionHelpWindow(Clone)", "OnClickNext");
+		}
+		Tap("PhotoSessionHelpWindow(Clone)", "OnClickClose");
+		Assert.Contains("チュートリアル開始", Player.Show());
+		Tap("SingleMessageWindow(Clone)");
+		Tap("ModelPhotoSessionScene", "OnClickBackButton");
+		Assert.Contains("チュートリアル終了", Player.Show());
 		int ends = Count("action/tutorial/end");
+		Tap("DoubleMessageWindow(Clone)", "OnClickLeft");
+		Assert.True(Player.WaitFor(() => Player.Show().Contains("texture 05"), 10f));
 		Tap("TextureWindow(Clone)", "OnClickTexture");
 		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Title", 10f));
 		Assert.Equal(ends + 1, Count("action/tutorial/end"));
@@ -78,6 +64,6 @@ public class TutorialTests : GameTest
 		Assert.True(Player.WaitFor(() => Application.loadedLevelName != "Title", 30f));
 		Assert.Equal("Model", Application.loadedLevelName);
 		Assert.Equal(3, TutorialManager.Instance.Step);
-		Assert.True(Player.WaitFor(() => Player.Show().Contains("UIModelSelectButton(Clone)/lblName  label \"桜井ひより\""), 10f));
+		ReachTheSession();
 	}
 }
