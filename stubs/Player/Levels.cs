@@ -96,10 +96,17 @@ public static class Levels
 		{ "ModelTrainingScene.bar", "UIWidget" },
 	};
 
-	/// <summary>What the default cannot know: values a prefab set on a field's component ("Class.field" -> "member=value").</summary>
+	/// <summary>What the default cannot know: values a prefab set on a field's component ("Class.field" -> "member=value";
+	/// the value @ is the object of the component that holds the field).</summary>
 	static readonly Dictionary<string, string> Values = new Dictionary<string, string> {
 		{ "AlbumShowScene.grid", "cellWidth=640" },
 		{ "UIPhotoSession.imgBackground", "width=4096,height=4096" },
+		{ "ModelPhotoSessionScene.shotButton", "controller=@,message=OnClickShotButton" },
+	};
+
+	/// <summary>What the default cannot know: a tween whose end calls a method of the component that holds it ("Class.field" -> method).</summary>
+	static readonly Dictionary<string, string> Ends = new Dictionary<string, string> {
+		{ "UIPhotoSessionState.tweenPosition", "AnimationFinish" },
 	};
 
 	/// <summary>What the default cannot know: where the scene put a field's object ("Class.field" -> the field, or "" for the
@@ -256,6 +263,9 @@ public static class Levels
 					if (v != null) {
 						f.SetValue(target, v);
 					}
+					if (Ends.TryGetValue(key, out var end)) {
+						((UITweener)v).onFinished.Add(new EventDelegate((MonoBehaviour)target, end));
+					}
 				}
 			}
 		}
@@ -291,7 +301,8 @@ public static class Levels
 		if (c != null && Values.TryGetValue(key, out var set)) {
 			foreach (var pair in set.Split(',')) {
 				var member = type.GetField(pair.Split('=')[0]);
-				member.SetValue(c, Convert.ChangeType(pair.Split('=')[1], member.FieldType));
+				var value = pair.Split('=')[1];
+				member.SetValue(c, value == "@" ? parent.gameObject : Convert.ChangeType(value, member.FieldType));
 			}
 		}
 		return c;

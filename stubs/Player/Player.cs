@@ -152,12 +152,26 @@ public static class Player
 	/// <summary>Two fingers about a centre, their distance going from one value to another.</summary>
 	public static void Pinch(float x, float y, float from, float to, int steps = 10)
 	{
-		var c = new Vector2(x, y);
-		Vector2 a = c - new Vector2(from / 2, 0), b = c + new Vector2(from / 2, 0);
+		TwoFingers(new Vector2(x, y), t => new Vector2(Mathf.Lerp(from, to, t) / 2, 0), steps);
+	}
+
+	/// <summary>Two fingers on a circle about a centre, opposite each other, turning from one angle to another (degrees).</summary>
+	public static void Twist(float x, float y, float radius, float from, float to, int steps = 10)
+	{
+		TwoFingers(new Vector2(x, y), t => {
+			var degrees = Mathf.Lerp(from, to, t) * Mathf.Deg2Rad;
+			return radius * new Vector2(Mathf.Cos(degrees), Mathf.Sin(degrees));
+		}, steps);
+	}
+
+	/// <summary>Two fingers at the centre minus and plus an offset that changes with the gesture's progress (0 to 1).</summary>
+	static void TwoFingers(Vector2 c, Func<float, Vector2> offset, int steps)
+	{
+		Vector2 a = c - offset(0), b = c + offset(0);
 		Feed(new Touch(0, a, Vector2.zero, TouchPhase.Began), new Touch(1, b, Vector2.zero, TouchPhase.Began));
 		for (int i = 1; i <= steps; i++) {
-			var d = Mathf.Lerp(from, to, (float)i / steps) / 2;
-			Vector2 na = c - new Vector2(d, 0), nb = c + new Vector2(d, 0);
+			var d = offset((float)i / steps);
+			Vector2 na = c - d, nb = c + d;
 			Feed(new Touch(0, na, na - a, TouchPhase.Moved), new Touch(1, nb, nb - b, TouchPhase.Moved));
 			a = na;
 			b = nb;

@@ -8,7 +8,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Player.Boot();
-		Console.WriteLine("ready: show, tap <name or path> [message], type <label> <text>, touch x y, drag x1 y1 x2 y2, pinch x y from to, wait <seconds>, quit");
+		Console.WriteLine("ready: show, tap <name or path> [message], type <label> <text>, touch x y, drag x1 y1 x2 y2, pinch x y from to, twist x y radius from to, wait <seconds>, quit");
 		string line;
 		while ((line = Console.ReadLine()) != null) {
 			var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -39,6 +39,9 @@ public static class Program
 				break;
 			case "pinch" when n.Length >= 4:
 				Player.Pinch(n[0], n[1], n[2], n[3]);
+				break;
+			case "twist" when n.Length >= 5:
+				Player.Twist(n[0], n[1], n[2], n[3], n[4]);
 				break;
 			case "wait" when n.Length >= 1:
 				Player.Wait(n[0]);

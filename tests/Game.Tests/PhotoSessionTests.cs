@@ -47,7 +47,7 @@ public class PhotoSessionTests : GameTest
 
 	static void Shoot()
 	{
-		Player.Tap("ModelPhotoSessionScene", "OnClickShotButton");
+		Assert.True(Player.Tap("shotButton"));
 	}
 
 	/// <summary>Back (taken once her lines are over), "yes", and the session ends and returns.</summary>
@@ -75,6 +75,7 @@ public class PhotoSessionTests : GameTest
 		Aim(ps, 300f, -300f);
 		Shoot();
 		Assert.Equal("02 / 08", scene.lblMemory.text);
+		Assert.True(Player.WaitFor(() => Player.Find("UIPhotoSessionState(Clone)") == null, 5f));
 		End(scene);
 		lock (GameServerHost.State) {
 			Assert.Equal(2, player.Photos.Count);
@@ -85,6 +86,20 @@ public class PhotoSessionTests : GameTest
 			Assert.Equal(zoom, (double)photo["zoom_value"], 0.051);
 		}
 		Assert.Equal(2, UserDataManager.Instance.Photo.Count);
+	}
+
+	[Fact]
+	public void ShotAfterATwistStoresTheTurn()
+	{
+		var scene = Enter(out PlayerState player);
+		Player.Twist(320, 480, 100, 0, 60);
+		float angle = scene.photoSession.angle;
+		Assert.InRange(angle, 60f, 120f); // twice the fingers' turn, less the step that sets the gesture
+		Shoot();
+		End(scene);
+		lock (GameServerHost.State) {
+			Assert.Equal(angle, (double)player.Photos.Values.Single()["rotation"], 0.051);
+		}
 	}
 
 	[Fact]
