@@ -698,6 +698,10 @@ static class Api
 			return Error(400, "Bad Request");
 		}
 		List<JsonObject> days = c.S.Master.Rule("login_bonus").ToList();
+		if (c.P.BonusDay != Today - 1)
+		{
+			c.P.BonusCount = 0; // a skipped day starts the run again
+		}
 		c.P.BonusDay = Today;
 		JsonObject bonus = days[c.P.BonusCount++ % days.Count];
 		c.P.GachaPoint += Master.Int(bonus, "gacha_point");

@@ -41,23 +41,37 @@ public class TopTests : GameTest
 		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Shop"));
 	}
 
-	[Fact]
-	public void LoginBonusGrantsItsItemSetOnceADay()
+	/// <summary>Starts again with the server's clock the given days on; the login bonus window's labels, then Top.</summary>
+	static string BonusAfter(int days)
 	{
-		PlayerState player = Top(p => p.BonusCount = 1); // the seed's second day: item set 1, a stamina drink
-		Assert.True(Player.WaitFor(() => Player.Show().Contains("LoginBonusWindow(Clone)")));
-		Assert.Contains("label \"スタミナドリンク\"", Player.Show());
-		Assert.Contains("label \"2日連続ログイン中\"", Player.Show());
-		int drinks = TItem.RecoveryItemNum;
+		GameServerHost.Clock = () => DateTimeOffset.UtcNow.AddDays(days);
+		StartGame();
+		Assert.True(Player.WaitFor(() => Player.Show().Contains("LoginBonusWindow(Clone)") || Ready()));
+		string shown = Player.Show();
 		Player.Tap("LoginBonusWindow(Clone)", "OnClickWindow");
 		Assert.True(Player.WaitFor(Ready));
-		Assert.Equal(drinks + 1, TItem.RecoveryItemNum);
+		return shown;
+	}
 
-		StartGame();
-		Assert.True(Player.WaitFor(Ready));
-		Assert.DoesNotContain("LoginBonusWindow", Player.Show());
-		Assert.Equal(drinks + 1, TItem.RecoveryItemNum);
-		Assert.Equal(2, player.BonusCount);
+	[Fact]
+	public void LoginBonusCountsDaysInARowOnceADay()
+	{
+		Top(p => { });
+		Assert.True(Player.WaitFor(() => Player.Show().Contains("label \"ガチャポイント：10\"")));
+		Player.Tap("LoginBonusWindow(Clone)", "OnClickWindow");
+		int drinks = TItem.RecoveryItemNum;
+		try {
+			string next = BonusAfter(1); // the seed's second day: item set 1, a stamina drink
+			Assert.Contains("label \"2日連続ログイン中\"", next);
+			Assert.Contains("label \"スタミナドリンク\"", next);
+			Assert.Equal(drinks + 1, TItem.RecoveryItemNum);
+			Assert.DoesNotContain("LoginBonusWindow", BonusAfter(1));
+			string skipped = BonusAfter(3);
+			Assert.DoesNotContain("連続ログイン中", skipped); // a first day shows no run
+			Assert.Contains("label \"ガチャポイント：10\"", skipped);
+		} finally {
+			GameServerHost.Clock = () => DateTimeOffset.UtcNow;
+		}
 	}
 
 	[Fact]
