@@ -21,14 +21,16 @@ public abstract class GameTest
 		Assert.True(Player.WaitFor(() => Application.loadedLevelName != "Title"));
 	}
 
-	/// <summary>A player who has done the tutorial, started again: on Top. Returns the player's server state.</summary>
-	protected static PlayerState ReachTop()
+	/// <summary>A player who has done the tutorial (and whatever setUp gives the server's state before the second start's
+	/// sync), started again: on Top. Returns the player's server state.</summary>
+	protected static PlayerState ReachTop(Action<PlayerState> setUp = null)
 	{
 		StartGame();
 		PlayerState player;
 		lock (GameServerHost.State) {
 			player = GameServerHost.State.Players[UserDataManager.Instance.User.PlayerId];
 			player.TutorialFlg = 1;
+			setUp?.Invoke(player);
 		}
 		StartGame();
 		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Top"));

@@ -22,14 +22,7 @@ public class ModelTests : GameTest
 	/// <summary>As ReachTop, with the server's state set before the second start's sync; then the footer's Model tab.</summary>
 	static PlayerState ReachModel(System.Action<PlayerState> setup)
 	{
-		StartGame();
-		PlayerState player;
-		lock (GameServerHost.State) {
-			player = GameServerHost.State.Players[UserDataManager.Instance.User.PlayerId];
-			player.TutorialFlg = 1;
-			setup(player);
-		}
-		StartGame();
+		PlayerState player = ReachTop(setup);
 		Assert.True(Player.WaitFor(() => Player.Find("LoginBonusWindow(Clone)") != null || Footer.Instance.gameObject.activeInHierarchy));
 		Player.Tap("LoginBonusWindow(Clone)");
 		Assert.True(Player.WaitFor(() => Footer.Instance.gameObject.activeInHierarchy));

@@ -5,21 +5,6 @@ using Xunit;
 
 public class TopTests : GameTest
 {
-	/// <summary>A player past the tutorial (set up on the server first) started again: on Top.</summary>
-	static PlayerState Top(Action<PlayerState> setUp)
-	{
-		StartGame();
-		PlayerState player;
-		lock (GameServerHost.State) {
-			player = GameServerHost.State.Players[UserDataManager.Instance.User.PlayerId];
-			player.TutorialFlg = 1;
-			setUp(player);
-		}
-		StartGame();
-		Assert.True(Player.WaitFor(() => Application.loadedLevelName == "Top"));
-		return player;
-	}
-
 	static bool Ready()
 	{
 		GameObject top = Player.Find("Top/TopDefaultScene");
@@ -29,7 +14,7 @@ public class TopTests : GameTest
 	[Fact]
 	public void TopShowsTheNoticeAndBannersWithTheStoreReadyAndABannerLoadsItsScene()
 	{
-		Top(p => { });
+		ReachTop();
 		Assert.True(Player.WaitFor(() => Player.Show().Contains("LoginBonusWindow(Clone)")));
 		Player.Tap("LoginBonusWindow(Clone)", "OnClickWindow");
 		Assert.True(Player.WaitFor(Ready));
@@ -56,7 +41,7 @@ public class TopTests : GameTest
 	[Fact]
 	public void LoginBonusCountsDaysInARowOnceADay()
 	{
-		Top(p => { });
+		ReachTop();
 		Assert.True(Player.WaitFor(() => Player.Show().Contains("label \"ガチャポイント：10\"")));
 		Player.Tap("LoginBonusWindow(Clone)", "OnClickWindow");
 		int drinks = TItem.RecoveryItemNum;
@@ -77,7 +62,7 @@ public class TopTests : GameTest
 	[Fact]
 	public void NoticeShownIsTheNewestInItsPeriodForThisPlatform()
 	{
-		Top(p => { });
+		ReachTop();
 		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		using (var db = new SqliteConnection("Data Source=" + Application.persistentDataPath + "/md.db")) {
 			db.Open();
