@@ -721,7 +721,7 @@ public class APIManager : SingletonMonoBehaviour<APIManager>
 		while (!www.isDone)
 		{
 			float t = Time.realtimeSinceStartup - startTime;
-			if (t > 30f || (www.progress <= 0.1f && t > request.time))
+			if (t > request.time || (www.progress <= 0.1f && t > 30f))
 			{
 				break;
 			}

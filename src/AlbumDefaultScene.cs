@@ -322,8 +322,8 @@ public class AlbumDefaultScene : BaseSceneObject
 	{
 		if (methodName != "MasterDataType")
 			return false;
-		// Loads master data without sending any event, so the state machine waits here.
-		SingletonMonoBehaviour<MasterDataManager>.Instance.LoadAll();
+		// Loads the master data as the normal step does, and moves on once it is loaded.
+		StartCoroutine(OnLoadMasterData());
 		return true;
 	}
 	bool _OnLoadMasterData(string methodName)

@@ -147,8 +147,9 @@ public class AlbumOtherDataScene : BaseSceneObject
 		},
 		(string error) =>
 		{
-			// If the request fails, the screen returns as if back had been pressed, but only while
-			// the state machine is in Ready.
+			// If the request fails, the state machine goes back to Ready and the screen returns as
+			// if back had been pressed.
+			Negative();
 			OnClickHeaderBackButton();
 		});
 	}

@@ -797,10 +797,10 @@ public class AlbumShowScene : BaseSceneObject
 				// まだ作成していないページを作成する
 				List<TPhoto> then = SingletonMonoBehaviour<UserDataManager>.Instance.Photo.FindAll(obj => !obj.IsEmpty);
 				
-				// The GoNext route is taken when no photos remain or when half the count exceeds
-				// the page objects. Example: 8 photos with 3 objects gives 4 > 3. Otherwise the
-				// existing objects are relabelled in place.
-				if(then.Count == 0 || then.Count/2 > pageList.Count)
+				// The GoNext route is taken when no photos remain or when the pages they fill (two
+				// a page, rounded up) exceed the page objects. Example: 3 photos with 1 object gives
+				// 2 > 1. Otherwise the existing objects are relabelled in place.
+				if(then.Count == 0 || Mathf.CeilToInt(then.Count / 2f) > pageList.Count)
 				{
 					photoData = then;
 					photoData.Sort( (x, y) => y.CreatedAt - x.CreatedAt);

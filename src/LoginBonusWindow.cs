@@ -46,8 +46,8 @@ public class LoginBonusWindow : BaseMessageWindow
 
 		this.onClickedAction = onClickedAction;
 		
-		// Exactly 1000 points shows the big bonus banner only; that branch never calls Open or
-		// sets the title, item or streak label.
+		// Exactly 1000 points shows the big bonus banner only, without the title, item or streak
+		// label.
 		if (gachaPoint == 1000)
 		{
 			imgBigBonus.gameObject.SetActive(true);
@@ -85,10 +85,10 @@ public class LoginBonusWindow : BaseMessageWindow
 				lblLogin.gameObject.SetActive(true);
 				lblLogin.text = string.Format("{0}日連続ログイン中", count);
 			}
-		
-			// ウインドウを開く
-			Open();
 		}
+		
+		// ウインドウを開く
+		Open();
 	}
 
 	/// <summary>

@@ -481,13 +481,13 @@ public class MasterDataManager : SingletonMonoBehaviour<MasterDataManager>
   private void StepCallback(SQLiteQuery qr, bool rv, object state)
   {
     Table table = (Table)System.Enum.Parse(typeof(Table), state.ToString());
-    if(qr != null)
+    if(qr != null && rv)
     {
       // The first row has already been stepped by db.Step, so it is added before the loop advances
-      // to the next one.
+      // to the next one. An empty table has no first row and adds nothing.
       AddTableRecode(table, qr);
     }
-    while(qr.Step())
+    while(qr != null && rv && qr.Step())
     {
       AddTableRecode(table, qr);
     }

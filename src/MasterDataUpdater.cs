@@ -332,6 +332,7 @@ public class MasterDataUpdater : SingletonMonoBehaviour<MasterDataUpdater>
 
     private void OnOpenDB()
     {
+        ++this.openCount;
         this.db.Open(this.path, this.OpenCallback, this.openCount.ToString());
     }
 

@@ -703,6 +703,7 @@ public class ModelTrainingScene : BaseSceneObject
 		if (SingletonMonoBehaviour<TutorialManager>.Instance.IsTutorial)
 		{
 			Negative();
+			return;
 		}
 
 		MMemoryLimit current = MMemoryLimit.Find(delegate(MMemoryLimit obj)

@@ -370,7 +370,8 @@ public class ShopDefaultScene : BaseSceneObject
 			return false;
 		}
 		
-		SingletonMonoBehaviour<MasterDataManager>.Instance.LoadAll();
+		// Loads the master data as the normal step does, and moves on once it is loaded.
+		StartCoroutine(OnLoadMasterData());
 		
 		return true;
 	}

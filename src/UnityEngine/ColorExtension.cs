@@ -18,9 +18,9 @@ namespace UnityEngine
 			float min = Mathf.Min(c.r, c.g, c.b);
 			float max = Mathf.Max(c.r, c.g, c.b);
 
-			// Black returns 0 early; for any other grey, max equals min and the division below
-			// yields NaN, so greys are not well defined here.
-			if (max == 0)
+			// A grey (black included) has no hue: max equals min, so it returns 0 before the
+			// division below.
+			if (max == min)
 			{
 				return 0;
 			}

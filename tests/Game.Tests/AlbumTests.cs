@@ -73,6 +73,19 @@ public class AlbumTests : GameTest
 	}
 
 	[Fact]
+	public void ReloadingAnEmptyAlbumPagesThePhotoTakenSince()
+	{
+		PlayerState p = ReachAlbum(0);
+		lock (GameServerHost.State) {
+			p.Photos[1] = Photo(1);
+		}
+		Player.Tap("AlbumShowScene", "OnClickMemoryButton");
+		Yes();
+		Assert.True(Player.WaitFor(() => Ready() && Player.Find("page_0000/above/obj/1") != null));
+		Assert.Equal("01/01", Label("objPager/lblPage"));
+	}
+
+	[Fact]
 	public void DeletingAPhotoRemovesItOnTheServerAndFromThePage()
 	{
 		PlayerState p = ReachAlbum(3);
@@ -166,6 +179,17 @@ public class AlbumTests : GameTest
 		lock (GameServerHost.State) {
 			Assert.Equal(1, GameServerHost.State.Posts.Single(x => x.Id == 9002).Point);
 			Assert.Equal(0, GameServerHost.State.Posts.Single(x => x.Id == 9001).Point);
+		}
+
+		// With the server gone, a list that fails and is not retried goes back to the album.
+		GameServerHost.Stop();
+		try {
+			Player.Tap("AlbumOtherDataScene/btnPopular");
+			Assert.True(Player.WaitFor(() => Player.Show().Contains("接続失敗")));
+			Answer("DoubleMessageWindow", "OnClickRight");
+			Assert.True(Player.WaitFor(Ready));
+		} finally {
+			GameServerHost.Start(new Uri(Environment.GetEnvironmentVariable("GAME_SERVER_URL")).Port);
 		}
 	}
 }

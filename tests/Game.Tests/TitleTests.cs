@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Microsoft.Data.Sqlite;
 using UnityEngine;
@@ -44,6 +45,27 @@ public class TitleTests : GameTest
 		Assert.Equal(signins, Count("signin"));
 		Assert.Equal(logins + 1, Count("login"));
 		Assert.Equal(reads, Count("master/read"));
+	}
+
+	[Fact]
+	public void AnUpdateWhoseDatabaseWontOpenGivesUpAndAsksToGoBackToTheTitle()
+	{
+		StartGame();
+		string md = Application.persistentDataPath + "/md.db";
+		File.Delete(md);
+		File.CreateSymbolicLink(md, Application.persistentDataPath + "/gone/md.db"); // there, but it can't be opened
+		lock (GameServerHost.State) {
+			GameServerHost.State.Master.UpdatedAt++;
+		}
+		try {
+			Player.Boot();
+			Player.Tap("titleButton");
+			Assert.True(Player.WaitFor(() => Player.Show().Contains("タイトルに戻ります")));
+		} finally {
+			lock (GameServerHost.State) {
+				GameServerHost.State.Master.UpdatedAt--;
+			}
+		}
 	}
 
 	[Fact]

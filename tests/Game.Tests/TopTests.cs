@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.Data.Sqlite;
 using UnityEngine;
 using Xunit;
@@ -56,6 +57,23 @@ public class TopTests : GameTest
 			Assert.Contains("label \"ガチャポイント：10\"", skipped);
 		} finally {
 			GameServerHost.Clock = () => DateTimeOffset.UtcNow;
+		}
+	}
+
+	[Fact]
+	public void AThousandGachaPointBonusOpensItsBannerWindow()
+	{
+		try {
+			ReachTop(p => GameServerHost.State.Master.Rule("login_bonus").First()["gacha_point"] = 1000);
+			Assert.True(Player.WaitFor(() => Player.Show().Contains("LoginBonusWindow(Clone)/imgBigBonus  texture 1000gacha_point")));
+			Assert.Contains("LoginBonusWindow(Clone)  state Shown", Player.Show());
+			Player.Tap("LoginBonusWindow(Clone)", "OnClickWindow");
+			Assert.True(Player.WaitFor(Ready));
+			Assert.Equal(1000, UserDataManager.Instance.User.GachaPoint);
+		} finally {
+			lock (GameServerHost.State) {
+				GameServerHost.State.Master.Rule("login_bonus").First()["gacha_point"] = 10;
+			}
 		}
 	}
 
