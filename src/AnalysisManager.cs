@@ -234,7 +234,7 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		// session.
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "最大タップ回数", (good + bad).ToString(), 1L);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "滞在時間", chara.CharacterName, (long)time);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "メモリ増加数", memory.ToString(), (long)time);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "メモリ増加数", memory.ToString(), 1L);
 		string eventAction = (!isFinish) ? "途中終了回数" : "通常終了回数";
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, eventAction, chara.CharacterName, 1L);
 	}
@@ -374,7 +374,7 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		// is reported as off.
 		string eventAction = (photo.Cheeks != 1) ? "紅潮:OFF" : "紅潮:ON";
 		string eventAction2 = (photo.EyeAnim != 1) ? "目:CLOSE" : "目:OPEN";
-		string eventAction3 = (photo.EyeAnim != 1) ? "口:CLOSE" : "口:OPEN";
+		string eventAction3 = (photo.MouthAnim != 1) ? "口:CLOSE" : "口:OPEN";
 		// Burst counts as on for any positive effect value. Zero and negative values are reported
 		// as off.
 		string eventAction4 = (photo.DkdkEffect <= 0) ? "バースト:OFF" : "バースト:ON";

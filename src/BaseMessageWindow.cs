@@ -19,8 +19,9 @@ public abstract class BaseMessageWindow : MonoBehaviour
 	}
 
 	public virtual void Open () {
-		// Time.time gives the key; two windows opened in the same frame share it.
-		id = Time.time.ToString ();
+		// The time and the window's own hash give the key, so two windows opened in the same frame
+		// keep apart.
+		id = Time.time.ToString () + GetHashCode ();
 
 		BlackPanelManager.Instance.Show(id);
 		fsm.SendEvent ("Open");

@@ -44,6 +44,7 @@ public class ModelPhotoSessionScene : BaseSceneObject {
 		_level_2_shot_count = 0;
 		_level_3_shot_count = 0;
 		_level_4_shot_count = 0;
+		_critical_count = 0;
 		_memory_buy = 0;
 	}
 	private bool IsReady {
@@ -290,6 +291,8 @@ public class ModelPhotoSessionScene : BaseSceneObject {
 				var tips = (GameObject)NGUITools.AddChild(SingletonMonoBehaviour<Common>.Instance.CurrentSceneManager.topPanel.gameObject, photoSessionTipsPref);
 				photoSessionTips = tips.GetComponent<UITexture>();
 				SingletonMonoBehaviour<TextureManager>.Instance.LoadPhotoSession("photosession_tips", (Texture2D tex) => {
+					// A tap before the load ends has taken the tips away again.
+					if (photoSessionTips == null) return;
 					photoSessionTips.gameObject.SetActive(true);
 					photoSessionTips.mainTexture = tex;
 				});

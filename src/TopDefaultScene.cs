@@ -333,7 +333,8 @@ public class TopDefaultScene : BaseSceneObject
             grid.gameObject.SetActive(true);
             events.Sort((x, y) => y.StartDate - x.StartDate);
             // Button and pager point i are reused from the pools, so a second load refills the
-            // same objects.
+            // same objects and lists the pages afresh.
+            pages.Clear();
             for (int i = 0; i < events.Count; i++)
             {
                 // オブジェクトが足りないもしくは使えるオブジェクトがない場合生成する。

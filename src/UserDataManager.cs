@@ -300,12 +300,15 @@ public class UserDataManager : SingletonMonoBehaviour<UserDataManager>
         {
             List<T> list = new List<T>();
             List<object> ds = Serializer.Deserialize(json) as List<object>;
+            if (ds == null)
+            {
+                return;
+            }
             foreach (var d in ds)
             {
-                // The check tests d rather than v, so an entry that is not a dictionary still adds
-                // a model whose Data is null.
+                // An entry that is not a dictionary is skipped.
                 Dictionary<string, object> v = d as Dictionary<string, object>;
-                if (d != null) 
+                if (v != null) 
                 {
                     T dataModel = new T();
                     dataModel.Data = v;
