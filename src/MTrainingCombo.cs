@@ -109,19 +109,19 @@ public class MTrainingCombo : MData
 	/// </summary>
 	public static string GetSelectQuery(MasterDataManager.Table table)
 	{
-		string text = "SELECT ";
+		string query = "SELECT ";
 		List<Key> list = new List<Key>();
-		foreach (Key value in Enum.GetValues(typeof(Key)))
+		foreach (Key key in Enum.GetValues(typeof(Key)))
 		{
-			list.Add(value);
+			list.Add(key);
 		}
 		for (int i = 0; i < list.Count; i++)
 		{
-			text = text + "`" + list[i].ToString() + "`";
-			text = ((i != list.Count - 1) ? (text + ", ") : (text + " "));
+			query += "`" + list[i].ToString() + "`";
+			query += (i == list.Count - 1) ? " " : ", ";
 		}
-		text = text + "FROM " + table.ToString() + ";";
-		return text;
+		query += "FROM " + table.ToString() + ";";
+		return query;
 	}
 
 	public override void SetQuery(SQLiteQuery qr)
