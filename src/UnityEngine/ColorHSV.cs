@@ -90,44 +90,44 @@ namespace UnityEngine
 			}
 			else
 			{
-				int num;
-				float num2;
-				float num3;
-				float num4;
-				float num5;
+				int sector;
+				float fraction;
+				float low;
+				float falling;
+				float rising;
 				float r = 0.0F;
 				float g = 0.0F;
 				float b = 0.0F;
 
-				// Hue splits into six 60 degree sectors; num2 is the fraction within the sector.
+				// Hue splits into six 60 degree sectors and a fraction within the sector.
 				// Example: h 90 gives sector 1, fraction 0.5.
-				num = ((int)Mathf.Floor(h / 60.0F)) % 6;
-				num2 = (h / 60.0F) - num;
-				// num3 is the lowest channel, num4 falls and num5 rises across the sector; the
+				sector = ((int)Mathf.Floor(h / 60.0F)) % 6;
+				fraction = (h / 60.0F) - sector;
+				// The lowest channel and the ones that fall and rise across the sector; the
 				// switch assigns them to r, g and b per sector.
-				num3 = v * (1.0F - s);
-				num4 = v * (1.0F - (num2 * s));
-				num5 = v * (1.0F - ((1.0F - num2) * s));
+				low = v * (1.0F - s);
+				falling = v * (1.0F - (fraction * s));
+				rising = v * (1.0F - ((1.0F - fraction) * s));
 
-				switch (num)
+				switch (sector)
 				{
 					case 0:
-						r = v; g = num5; b = num3;
+						r = v; g = rising; b = low;
 						break;
 					case 1:
-						r = num4; g = v; b = num3;
+						r = falling; g = v; b = low;
 						break;
 					case 2:
-						r = num3; g = v; b = num5;
+						r = low; g = v; b = rising;
 						break;
 					case 3:
-						r = num3; g = num4; b = v;
+						r = low; g = falling; b = v;
 						break;
 					case 4:
-						r = num5; g = num3; b = v;
+						r = rising; g = low; b = v;
 						break;
 					case 5:
-						r = v; g = num3; b = num4;
+						r = v; g = low; b = falling;
 						break;
 					default:
 						break;
