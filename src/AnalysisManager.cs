@@ -17,10 +17,6 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 	/// </summary>
 	public int inReView = 1;
 
-	public AnalysisManager()
-	{
-	}
-
 	public bool IsReady
 	{
 		get
@@ -159,7 +155,7 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "クリティカル回数", cut.AnalizeString, (long)critical);
 		// The action name depends on how the session ended, so normal and forced endings are
 		// counted as separate actions with a value of 1.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, (!isNormalEnd) ? "強制終了回数" : "通常終了回数", cut.AnalizeString, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, (!isNormalEnd) ? "強制終了回数" : "通常終了回数", cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "最終Pleasure", cut.AnalizeString, (long)pleasure);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "最終Positive", cut.AnalizeString, (long)positive);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "メモリ購入数", cut.AnalizeString, (long)memory);
@@ -172,15 +168,15 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 	{
 		// The float scale is sent as an integer percentage, because event values are whole
 		// numbers. For example, 1.25 becomes 125, and 0.004 rounds to 0.
-		int scale2 = Mathf.RoundToInt(scale * 100f);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "撮影時拡大率", cut.AnalizeString, (long)scale2);
+		int scalePercent = Mathf.RoundToInt(scale * 100f);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "撮影時拡大率", cut.AnalizeString, (long)scalePercent);
 	}
 
 	public void PhotoSessionShotMoodPoint(MCut cut, MMoodPoint mood)
 	{
 		// The mood point id is appended to the cut string in the label, so each pairing of cut and
 		// mood point is counted separately.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "選択ムードポイント", cut.AnalizeString + ":" + mood.Id.ToString(), 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "選択ムードポイント", cut.AnalizeString + ":" + mood.Id.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "Pleasure変化値", cut.AnalizeString, (long)mood.Pleasure);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "Positive変化値", cut.AnalizeString, (long)mood.Positive);
 	}
@@ -227,16 +223,16 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "MAXコンボ", chara.CharacterName, (long)combo);
 		// This event repeats the combo as a label with a value of 1, so a per-combo histogram sits
 		// alongside the per-character value above.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "最大MAXコンボ", combo.ToString(), 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "最大MAXコンボ", combo.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 		// Taps are taken as good plus bad. Any tap that falls in neither count is not included.
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "タップ回数", chara.CharacterName, (long)(good + bad));
 		// The tap total is sent as the label in the same way, which gives a histogram of taps per
 		// session.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "最大タップ回数", (good + bad).ToString(), 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "最大タップ回数", (good + bad).ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "滞在時間", chara.CharacterName, (long)time);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "メモリ増加数", memory.ToString(), 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "メモリ増加数", memory.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 		string eventAction = (!isFinish) ? "途中終了回数" : "通常終了回数";
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, eventAction, chara.CharacterName, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, eventAction, chara.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void PresentStart(TCharacter character)
@@ -248,26 +244,26 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 
 	public void DoPresent(MItem item, int intimacyPoint, MPresent result, MCharacter chara)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "アイテム別プレゼント回数", item.ItemName, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "アイテム別プレゼント回数", item.ItemName, (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "アイテム別信頼ポイント上昇値", item.ItemName, (long)intimacyPoint);
 		// The action starts empty and is set only when the result is good, normal or bad.
-		string empty = string.Empty;
+		string eventAction = string.Empty;
 		if (result.IsGood)
 		{
-			empty = "アイテム別GOOD回数";
+			eventAction = "アイテム別GOOD回数";
 		}
 		else if (result.IsNormal)
 		{
-			empty = "アイテム別NORMAL回数";
+			eventAction = "アイテム別NORMAL回数";
 		}
 		else if (result.IsBad)
 		{
-			empty = "アイテム別BAD回数";
+			eventAction = "アイテム別BAD回数";
 		}
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, empty, item.ItemName, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, eventAction, item.ItemName, (long)AnalysisManager.Number.NON_NUMBER);
 		// The item name is used as the action and the character as the label. This builds a matrix
 		// of which items went to which characters.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, item.ItemName, chara.CharacterName, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, item.ItemName, chara.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void PresentEnd(MCharacter chara, int levelUp, int pointUp, int good, int normal, int bad, int time)
@@ -291,10 +287,10 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 
 	public void ConsumeItem(TItem item, string scene)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム使用シーン", scene, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム使用シーン", scene, (long)AnalysisManager.Number.NON_NUMBER);
 		// The label joins the item name and the id with "ID=" and no separator before it. For
 		// example, a name "X" and id 5 produce "XID=5".
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム消費数", item.Master.ItemName + "ID=" + item.ItemId, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム消費数", item.Master.ItemName + "ID=" + item.ItemId, (long)AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void BuyGT(MPurchaseItems item, string scene)
@@ -323,7 +319,7 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		{
 			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA, "ガチャ別消費ガチャポイント", gacha.Id.ToString(), (long)gacha.GachaPoint);
 		}
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA, "ガチャ別実行回数", gacha.Id.ToString(), 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA, "ガチャ別実行回数", gacha.Id.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void UnlockCut(MCut cut, string scene, int consumeGT, int consumePP, int consumeGP)
@@ -332,11 +328,11 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		// number this unlock brings the total to. For example, with 4 cuts already unlocked the
 		// label is "5". If the caller adds the cut before calling, the label comes out one too
 		// high.
-		this.LogEvent(AnalysisManager.StringCategory.CUT, "カット解放数", (SingletonMonoBehaviour<UserDataManager>.Instance.UnlockedCut.Count + 1).ToString(), 1L);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SITUATION, "シチュエーション別カット解放数", cut.Situation.SituationName + ":" + cut.SituationId, 1L);
+		this.LogEvent(AnalysisManager.StringCategory.CUT, "カット解放数", (SingletonMonoBehaviour<UserDataManager>.Instance.UnlockedCut.Count + 1).ToString(), (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SITUATION, "シチュエーション別カット解放数", cut.Situation.SituationName + ":" + cut.SituationId, (long)AnalysisManager.Number.NON_NUMBER);
 		// The situation name and id form part of the action itself, so each situation gets its own
 		// action that lists its unlocked cuts.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SITUATION, cut.Situation.SituationName + ":" + cut.SituationId + ":解放カット", cut.CutName, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SITUATION, cut.Situation.SituationName + ":" + cut.SituationId + ":解放カット", cut.CutName, (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット別解放数", cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
 		// Each cost is logged only when it is positive, so a free unlock or one paid in a single
 		// currency sends no zero-valued events for the other currencies.
@@ -372,32 +368,32 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 	{
 		// Only a value of exactly 1 counts as on. Any other value, including 0 or values above 1,
 		// is reported as off.
-		string eventAction = (photo.Cheeks != 1) ? "紅潮:OFF" : "紅潮:ON";
-		string eventAction2 = (photo.EyeAnim != 1) ? "目:CLOSE" : "目:OPEN";
-		string eventAction3 = (photo.MouthAnim != 1) ? "口:CLOSE" : "口:OPEN";
+		string cheeksAction = (photo.Cheeks != 1) ? "紅潮:OFF" : "紅潮:ON";
+		string eyeAction = (photo.EyeAnim != 1) ? "目:CLOSE" : "目:OPEN";
+		string mouthAction = (photo.MouthAnim != 1) ? "口:CLOSE" : "口:OPEN";
 		// Burst counts as on for any positive effect value. Zero and negative values are reported
 		// as off.
-		string eventAction4 = (photo.DkdkEffect <= 0) ? "バースト:OFF" : "バースト:ON";
-		string eventAction5 = "カット別感情(目):";
-		string eventAction6 = "カット別感情(口):";
+		string burstAction = (photo.DkdkEffect <= 0) ? "バースト:OFF" : "バースト:ON";
+		string eyeEmotionAction = "カット別感情(目):";
+		string mouthEmotionAction = "カット別感情(口):";
 		// Eye values outside 1 to 5 match no case, so the action stays as the bare prefix with no
 		// emotion appended.
 		switch (photo.Eye)
 		{
 		case 1:
-			eventAction5 += "喜";
+			eyeEmotionAction += "喜";
 			break;
 		case 2:
-			eventAction5 += "怒";
+			eyeEmotionAction += "怒";
 			break;
 		case 3:
-			eventAction5 += "困";
+			eyeEmotionAction += "困";
 			break;
 		case 4:
-			eventAction5 += "悲";
+			eyeEmotionAction += "悲";
 			break;
 		case 5:
-			eventAction5 += "誘";
+			eyeEmotionAction += "誘";
 			break;
 		}
 		// The same 1 to 5 mapping applies to the mouth. Values outside that range leave the bare
@@ -405,33 +401,31 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		switch (photo.Mouth)
 		{
 		case 1:
-			eventAction6 += "喜";
+			mouthEmotionAction += "喜";
 			break;
 		case 2:
-			eventAction6 += "怒";
+			mouthEmotionAction += "怒";
 			break;
 		case 3:
-			eventAction6 += "困";
+			mouthEmotionAction += "困";
 			break;
 		case 4:
-			eventAction6 += "悲";
+			mouthEmotionAction += "悲";
 			break;
 		case 5:
-			eventAction6 += "誘";
+			mouthEmotionAction += "誘";
 			break;
 		}
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "選択キャラクター一覧", photo.Character.Master.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "選択シチュエーション一覧", photo.Cut.Situation.SituationName, (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "選択カット一覧", photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
-		// DkdkLevel is passed as the value with no cast here, so whatever type it has must convert
-		// to long implicitly.
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "カット別ドキドキレベル", photo.Cut.AnalizeString, photo.DkdkLevel);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eventAction5, photo.Cut.AnalizeString, 1L);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eventAction6, photo.Cut.AnalizeString, 1L);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eventAction, photo.Cut.AnalizeString, 1L);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eventAction2, photo.Cut.AnalizeString, 1L);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eventAction3, photo.Cut.AnalizeString, 1L);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eventAction4, photo.Cut.AnalizeString, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eyeEmotionAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, mouthEmotionAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, cheeksAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eyeAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, mouthAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, burstAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
 		// Zoom is turned into a whole percentage in the same way as PhotoSessionShotScale.
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "カット別拡大率", photo.Cut.AnalizeString, (long)Mathf.RoundToInt(photo.ZoomValue * 100f));
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "カット別ファン数", photo.Cut.AnalizeString, (long)photo.Point);
@@ -451,14 +445,14 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 
 	public void ExecuteSerialCode(string text)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SERIAL_CODE, "入力シリアルコード", text, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SERIAL_CODE, "入力シリアルコード", text, (long)AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void Tweet(int count, int gachaPoint)
 	{
 		// The label is the COUNT text followed by the number of tweet ids the user has stored. The
 		// count and gacha point parameters are not used in this label.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TWEET, "ツイート回数", AnalysisManager.StringLabel.COUNT + ":" + SingletonMonoBehaviour<UserDataManager>.Instance.User.TweetId.Count, 1L);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TWEET, "ツイート回数", AnalysisManager.StringLabel.COUNT + ":" + SingletonMonoBehaviour<UserDataManager>.Instance.User.TweetId.Count, (long)AnalysisManager.Number.NON_NUMBER);
 		// The points earned appear both as the label and as the value, which allows both a
 		// distribution and a sum.
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TWEET, "取得ガチャポイント", gachaPoint.ToString(), (long)gachaPoint);

@@ -24,7 +24,7 @@ public class LoginBonusWindow : BaseMessageWindow
 			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(
 				AnalysisManager.StringCategory.LOGIN,
 				AnalysisManager.StringAction.LOGIN_BONUS,
-				AnalysisManager.StringLabel.ITEM_SET + ":" + itemset.SetName,1);
+				AnalysisManager.StringLabel.ITEM_SET + ":" + itemset.SetName, AnalysisManager.Number.NON_NUMBER);
 		}
 		
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(
@@ -36,7 +36,7 @@ public class LoginBonusWindow : BaseMessageWindow
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(
 			AnalysisManager.StringCategory.LOGIN,
 			AnalysisManager.StringAction.LOGIN_BONUS,
-			AnalysisManager.StringLabel.COUNT + ":" + count,1);
+			AnalysisManager.StringLabel.COUNT + ":" + count, AnalysisManager.Number.NON_NUMBER);
 
 		if (gachaPoint > 0)
 		{

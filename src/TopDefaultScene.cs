@@ -370,7 +370,7 @@ public class TopDefaultScene : BaseSceneObject
     /// </summary>
     private void OnClickUIEvent(UIEventButton ui)
     {
-        SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.EVENT_BUNNER, AnalysisManager.StringAction.TOUCH, AnalysisManager.StringLabel.ID + ":" + ui.master.Id, 1);
+        SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.EVENT_BUNNER, AnalysisManager.StringAction.TOUCH, AnalysisManager.StringLabel.ID + ":" + ui.master.Id, AnalysisManager.Number.NON_NUMBER);
         SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.EVENT_BUNNER, AnalysisManager.StringAction.TOUCH, ui.master.NextScene, AnalysisManager.Number.NON_NUMBER);
 
         if (string.IsNullOrEmpty(ui.master.NextScene) || ui.master.NextScene.ToLower() == "none")
