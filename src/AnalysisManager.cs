@@ -206,7 +206,7 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時トレーニングID", master.Id.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時難易度", master.Difficulty.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時アイコン数", master.IconNum.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時色数", master._Color.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時色数", master.ColorNum.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MinTime", master.MinSeconds.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MaxTime", master.MaxSeconds.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MinSize", master.MinSize.ToString(), (long)AnalysisManager.Number.NON_NUMBER);

@@ -13,10 +13,6 @@ public class MTraining : MData
 		id,
 		difficulty,
 		icon_num,
-		/// <summary>
-		/// The column is "color" while the property is _Color, so renaming the property does not
-		/// affect the query, but renaming the enum member does.
-		/// </summary>
 		color,
 		max_size,
 		min_size,
@@ -60,7 +56,7 @@ public class MTraining : MData
 		}
 	}
 
-	public int _Color
+	public int ColorNum
 	{
 		get
 		{
@@ -189,7 +185,7 @@ public class MTraining : MData
 		Id = GetInt(qr, Key.id.ToString());
 		Difficulty = GetInt(qr, Key.difficulty.ToString());
 		IconNum = GetInt(qr, Key.icon_num.ToString());
-		_Color = GetInt(qr, Key.color.ToString());
+		ColorNum = GetInt(qr, Key.color.ToString());
 		MaxSize = GetInt(qr, Key.max_size.ToString());
 		MinSize = GetInt(qr, Key.min_size.ToString());
 		MaxSeconds = GetFloat(qr, Key.max_seconds.ToString());

@@ -314,7 +314,7 @@ public class ModelTrainingScene : BaseSceneObject
 		GoNext();
 	}
 
-    private System.Collections.IEnumerator OnShowStartMessage()
+    private IEnumerator OnShowStartMessage()
 	{
 		List<MMessageTraining> startMessages = message.FindAll(delegate(MMessageTraining obj)
 			{
@@ -398,18 +398,18 @@ public class ModelTrainingScene : BaseSceneObject
 		int shapeIndex = 0;
 		while (iconList.Count < master.IconNum)
 		{
-			int non = rndList[Random.Range(0, rndList.Count)];
-			iconList[non] = (UITrainingPanel.Shapes)System.Enum.ToObject(typeof(UITrainingPanel.Shapes), shapeIndex);
-			rndList.Remove(non);
+			int panelIndex = rndList[Random.Range(0, rndList.Count)];
+			iconList[panelIndex] = (UITrainingPanel.Shapes)shapeIndex;
+			rndList.Remove(panelIndex);
 			shapeIndex++;
 		}
 
 		for (int i = 0; i < 9; ++i)
 		{
 			UITrainingPanel panel = GetUIPanel(i);
-			// Each panel gets a random color index from 0 to master._Color - 1, independent of its
+			// Each panel gets a random color index from 0 to master.ColorNum - 1, independent of its
 			// shape.
-			UITrainingPanel.Colors color = (UITrainingPanel.Colors)System.Enum.ToObject(typeof(UITrainingPanel.Shapes), Random.Range(0, master._Color));
+			UITrainingPanel.Colors color = (UITrainingPanel.Colors)Random.Range(0, master.ColorNum);
 			UITrainingPanel.Shapes shape = UITrainingPanel.Shapes.NONE;
 
 			if (iconList.ContainsKey(i))
@@ -1087,26 +1087,26 @@ public class ModelTrainingScene : BaseSceneObject
 
 		// Panel index 8 and index 0 get the two tutorial shapes; all others stay blank from scene
 		// init.
-		UITrainingPanel panel7 = GetUIPanel(8);
-		UITrainingPanel panel1 = GetUIPanel(0);
+		UITrainingPanel panel8 = GetUIPanel(8);
+		UITrainingPanel panel0 = GetUIPanel(0);
 
-		panel7.SetImage(UITrainingPanel.Colors.r, UITrainingPanel.Shapes.STAR);
-		panel1.SetImage(UITrainingPanel.Colors.r, UITrainingPanel.Shapes.TETRAGRAM);
+		panel8.SetImage(UITrainingPanel.Colors.r, UITrainingPanel.Shapes.STAR);
+		panel0.SetImage(UITrainingPanel.Colors.r, UITrainingPanel.Shapes.TETRAGRAM);
 
-		panel7.SetSize(140, 140);
-		panel1.SetSize(140, 140);
+		panel8.SetSize(140, 140);
+		panel0.SetSize(140, 140);
 
 		CharacterMessageWindow window = SingletonMonoBehaviour<TutorialManager>.Instance.GetCharacterWindow();
 		window.imgFace.spriteName = "face_navi";
 
-		List<CharacterMessageWindow.Message> tutorialMessage1 = new List<CharacterMessageWindow.Message>();
+		List<CharacterMessageWindow.Message> tutorialMessage49 = new List<CharacterMessageWindow.Message>();
 		List<CharacterMessageWindow.Message> tutorialMessage50 = new List<CharacterMessageWindow.Message>();
 		List<CharacterMessageWindow.Message> tutorialMessage51 = new List<CharacterMessageWindow.Message>();
 
 		// The three message lists are chained through callbacks. Each delegate captures the
 		// variable, not its current value, so tutorialMessage50 and tutorialMessage51 are read
 		// when the previous message finishes, after they have been assigned below.
-		tutorialMessage1 = CharacterMessageWindow.GetMessage(
+		tutorialMessage49 = CharacterMessageWindow.GetMessage(
 			49,
 			delegate()
 			{
@@ -1136,7 +1136,7 @@ public class ModelTrainingScene : BaseSceneObject
 				tutorialStep = TutorialStep.FIRST_TOUCH_PHASE;
 			});
 
-		window.AddMessages(tutorialMessage1);
+		window.AddMessages(tutorialMessage49);
 		window.Open();
 
 		return true;
