@@ -288,7 +288,7 @@ public class ModelPhotoSessionScene : BaseSceneObject {
 			// Any button press resets freeTime and removes the image again. The texture is loaded
 			// without waiting, so the object exists before its texture does.
 			if (photoSession.freeTime < 0f && photoSessionTips == null) {
-				var tips = (GameObject)NGUITools.AddChild(SingletonMonoBehaviour<Common>.Instance.CurrentSceneManager.topPanel.gameObject, photoSessionTipsPref);
+				var tips = NGUITools.AddChild(SingletonMonoBehaviour<Common>.Instance.CurrentSceneManager.topPanel.gameObject, photoSessionTipsPref);
 				photoSessionTips = tips.GetComponent<UITexture>();
 				SingletonMonoBehaviour<TextureManager>.Instance.LoadPhotoSession("photosession_tips", (Texture2D tex) => {
 					// A tap before the load ends has taken the tips away again.
@@ -770,7 +770,7 @@ public class ModelPhotoSessionScene : BaseSceneObject {
             se = SoundManager.SEPath.PHOTO_SESSION_BAD;
 		} else {
             // Level 1 uses the "normal" graphic, level 4 "perfect", and levels 2 to 3 "nice". The
-            // sound enum names do not match the graphic names; they are used as they stand.
+            // sound enum names do not match the graphic names.
             switch(DkdkLevel) {
             case 1:
                 path = "photosession_result_normal";
@@ -1310,7 +1310,7 @@ public class ModelPhotoSessionScene : BaseSceneObject {
 			dkdkShotCount++;
             // Each burst shot is worth more than the last: with ShotUnit 10, shots one, two and
             // three add 11, 12 and 13.
-            dkdkModeShotPoint += (int)Mathf.RoundToInt (cut.ShotUnit * (1f + (float)dkdkShotCount / 10f));
+            dkdkModeShotPoint += Mathf.RoundToInt (cut.ShotUnit * (1f + dkdkShotCount / 10f));
 			// The previous voice is left out, so the same line does not play twice in a row.
 			var dkdkMessages = sceneNormalMessage.FindAll (obj => obj.IsDkdkModeMessage && obj.VoiceId != beforeVoiceId);
 			var generalDkdkMessages = generalNormalMessage.FindAll (obj => obj.IsDkdkModeMessage && obj.VoiceId != beforeVoiceId);
@@ -1497,7 +1497,7 @@ public class ModelPhotoSessionScene : BaseSceneObject {
 		}
 		if (messageWindow == null || !messageWindow)
 		{
-			var window = (GameObject)NGUITools.AddChild(ModelSceneManager.Instance.topPanel.gameObject, messageWindowPrefab);
+			var window = NGUITools.AddChild(ModelSceneManager.Instance.topPanel.gameObject, messageWindowPrefab);
 			window.transform.localPosition = new Vector3(0, WINDOW_Y);
 			messageWindow = window.GetComponent<UIMessageWindow>();
 			messageWindow.Model = photoSession.model;
@@ -1532,7 +1532,7 @@ public class ModelPhotoSessionScene : BaseSceneObject {
     }
 		
 	private void ConnectError(System.Action action) {
-		SingletonMonoBehaviour<Common>.Instance.CurrentSceneManager.OpenSingleMessageWindow("接続エラー", "サーバーとの接続に失敗しました", new System.Action(action), "OK");
+		SingletonMonoBehaviour<Common>.Instance.CurrentSceneManager.OpenSingleMessageWindow("接続エラー", "サーバーとの接続に失敗しました", action, "OK");
 	}
 
 	/// <summary>
@@ -1612,7 +1612,7 @@ public class ModelPhotoSessionScene : BaseSceneObject {
         Negative();
 	}
 	private void ShowState(UIPhotoSessionState.State state, int value) {
-		var card = (GameObject)NGUITools.AddChild(ModelSceneManager.Instance.topPanel.gameObject, statePrefab);
+		var card = NGUITools.AddChild(ModelSceneManager.Instance.topPanel.gameObject, statePrefab);
 		card.transform.localPosition = new Vector3 (0f, 0f);
 		card.GetComponent<UIPhotoSessionState> ().SetInfo (state, value);
 	}

@@ -145,20 +145,20 @@ public class ModelSituationSelectScene : BaseSceneObject
 
         statusBar.SetInfo(UserDataManager.Instance.Character.Find(obj => (obj.CharacterId == characterId)));
         List<MSituation> list = MSituation.FindAll(obj => obj.CharacterId == characterId && !obj.IsGeneral && !obj.IsSpecialGeneral);
-        List<MSituation> specialList = list.FindAll(situ => situ.IsSpecial);
+        List<MSituation> orderedList = list.FindAll(situ => situ.IsSpecial);
         // Special scenarios come first, then the rest, each group keeping its order from FindAll.
-        specialList.AddRange(list.FindAll(situ => !situ.IsSpecial));
+        orderedList.AddRange(list.FindAll(situ => !situ.IsSpecial));
 
         // Two scenarios per page, so 5 scenarios give 3 pages and an empty list gives 0, which
         // leaves the pager labels untouched.
-        MaxPage = Mathf.CeilToInt(specialList.Count / (float)2);
+        MaxPage = Mathf.CeilToInt(orderedList.Count / 2f);
         objPager.SetActive(MaxPage > 1);
         for (int i = 0; i < MaxPage; i++)
         {
             UISituationPage page = GetPage(i);
             // The last page gets null in its second slot when the count is odd.
-            MSituation situation1 = (i * 2) < specialList.Count ? specialList[i * 2] : null;
-            MSituation situation2 = ((i * 2) + 1) < specialList.Count ? specialList[(i * 2) + 1] : null;
+            MSituation situation1 = (i * 2) < orderedList.Count ? orderedList[i * 2] : null;
+            MSituation situation2 = ((i * 2) + 1) < orderedList.Count ? orderedList[(i * 2) + 1] : null;
             page.SetInfo(situation1, situation2);
             page.SetMessage(gameObject, "OnClickUISituation");
         }

@@ -149,14 +149,14 @@ public class ShopGachaAnimationScene : BaseSceneObject
 		}
 		else if(sets != null)
 		{
-			bool isOK1 = true;
+			bool noNewItem = true;
 			
 			//新しいアイテム
 			foreach(MItemSet set in sets)
 			{
 				if(set.IsNewItem)
 				{
-					isOK1 = false;
+					noNewItem = false;
 					SingletonMonoBehaviour<PlayerDataSynchronizer>.Instance.AddRequest(
 						APIManager.PlayerDatas.ITEM , ConnectOK , ConnectNG );
 					break;
@@ -167,7 +167,7 @@ public class ShopGachaAnimationScene : BaseSceneObject
 				}
 			}
 			
-			if(isOK1)
+			if(noNewItem)
 			{
 				Positive();
 			}

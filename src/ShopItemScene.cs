@@ -265,11 +265,11 @@ public class ShopItemScene : BaseSceneObject {
 			return;
 		}
 		
-		// Target offset of the next page, not a size: from page 1 it is 1280, and the tween moves
+		// Target offset of the next page: from page 1 it is 1280, and the tween moves
 		// x to -1280 over 0.25s.
-		float pageSize = (CurrentPage + 1) * PAGE_SIZE;
-		panel.clipOffset = new Vector2 (pageSize, 0);
-		iTween.MoveTo (scroll.gameObject, iTween.Hash ("x", -pageSize, "islocal", true, "time", 0.25f));
+		float pageX = (CurrentPage + 1) * PAGE_SIZE;
+		panel.clipOffset = new Vector2 (pageX, 0);
+		iTween.MoveTo (scroll.gameObject, iTween.Hash ("x", -pageX, "islocal", true, "time", 0.25f));
 	}
 	
 	private void OnClickLeft () {
@@ -277,9 +277,9 @@ public class ShopItemScene : BaseSceneObject {
 			return;
 		}
 
-		float pageSize = (CurrentPage - 1) * PAGE_SIZE;
-		panel.clipOffset = new Vector2 (pageSize, 0);
-		iTween.MoveTo (scroll.gameObject, iTween.Hash ("x", -pageSize, "islocal", true, "time", 0.25f));
+		float pageX = (CurrentPage - 1) * PAGE_SIZE;
+		panel.clipOffset = new Vector2 (pageX, 0);
+		iTween.MoveTo (scroll.gameObject, iTween.Hash ("x", -pageX, "islocal", true, "time", 0.25f));
 	}
 	
 	private void RefreshPager () {
