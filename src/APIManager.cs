@@ -184,9 +184,7 @@ public class APIManager : SingletonMonoBehaviour<APIManager>
 	{
 		Dictionary<string, object> dict = new Dictionary<string, object>();
 		dict.Add("push_token", token);
-		string push_type = string.Empty;
-		push_type = "g";
-		dict.Add("push_type", push_type);
+		dict.Add("push_type", "g");
 		AddRequest(URL_CHANGE_PUSH_TOKEN, dict, REQUEST_TIME, onFinishedAction, onFailedAction);
 	}
 	
@@ -418,9 +416,7 @@ public class APIManager : SingletonMonoBehaviour<APIManager>
 	{
 		Dictionary<string, object> dict = new Dictionary<string, object>();
 		dict.Add("push_token", UserDataManager.Instance.User.PushToken);
-		string push_type = string.Empty;
-		push_type = "g";
-		dict.Add("push_type", push_type);
+		dict.Add("push_type", "g");
 		AddRequest(URL_ACTION_TUTORIAL_END, dict, REQUEST_TIME, onFinishedAction, onFailedAction);
 	}
 	
@@ -1007,7 +1003,7 @@ public class APIManager : SingletonMonoBehaviour<APIManager>
 		if(request.onFinishedAction != null)
 		{
 			request.onFinishedAction(result);
-		};
+		}
 		request = null;
 		GoNext();
 	}

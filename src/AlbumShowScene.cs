@@ -795,20 +795,20 @@ public class AlbumShowScene : BaseSceneObject
 			(string success) =>
 			{
 				// まだ作成していないページを作成する
-				List<TPhoto> then = SingletonMonoBehaviour<UserDataManager>.Instance.Photo.FindAll(obj => !obj.IsEmpty);
+				List<TPhoto> photos = SingletonMonoBehaviour<UserDataManager>.Instance.Photo.FindAll(obj => !obj.IsEmpty);
 				
 				// The GoNext route is taken when no photos remain or when the pages they fill (two
 				// a page, rounded up) exceed the page objects. Example: 3 photos with 1 object gives
 				// 2 > 1. Otherwise the existing objects are relabelled in place.
-				if(then.Count == 0 || Mathf.CeilToInt(then.Count / 2f) > pageList.Count)
+				if(photos.Count == 0 || Mathf.CeilToInt(photos.Count / 2f) > pageList.Count)
 				{
-					photoData = then;
+					photoData = photos;
 					photoData.Sort( (x, y) => y.CreatedAt - x.CreatedAt);
 					GoNext();
 				}
 				else
 				{
-					photoData = then;
+					photoData = photos;
 					photoData.Sort( (x, y) => y.CreatedAt - x.CreatedAt);
 					ResetAlbumPhotoByPosition();
 					

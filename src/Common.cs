@@ -101,7 +101,7 @@ public class Common : SingletonMonoBehaviour<Common>
 	/// <summary>
 	/// デフォルトのシーンチェックが完了しているかどうかを取得します
 	/// </summary>
-	/// <value><c>true</c> if this instance is default scene check O; otherwise, <c>false</c>.</value>
+	/// <value><c>true</c> if the default scene check is OK; otherwise, <c>false</c>.</value>
 	public bool IsDefaultSceneCheckOK {
 		get {
 			// True only when the cache check, the login check and the master data state all pass.

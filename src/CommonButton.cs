@@ -53,7 +53,7 @@ public class CommonButton : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// このboutonが持つメッセージの送り先を設定します。
+	/// このボタンが持つメッセージの送り先を設定します。
 	/// </summary>
 	/// <param name="controller"></param>
 	/// <param name="message"></param>

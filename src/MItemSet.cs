@@ -177,15 +177,15 @@ public class MItemSet : MData
 	{
 		get 
 		{ 
-			bool flag = false;
+			bool hasCut = false;
 			foreach (var itemSetValue in ItemSetValue)
 			{
 				if (itemSetValue.ItemMaster.IsCut)
 				{
-					flag = true;
+					hasCut = true;
 				}
 			}
-			return flag;
+			return hasCut;
 		}
 	}
 

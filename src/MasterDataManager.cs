@@ -39,10 +39,10 @@ public class MasterDataManager : SingletonMonoBehaviour<MasterDataManager>
     gachapattern,
     gachaitem,
     info,
-    _event,
     /// <summary>
     /// "_event" keeps its underscore in the query; only TableName strips it.
     /// </summary>
+    _event,
     purchaseitem,
     voice,
     itemset,

@@ -816,16 +816,15 @@ public class ModelActionSelectScene : BaseSceneObject
         {
             CharacterMessageWindow window = SingletonMonoBehaviour<TutorialManager>.Instance.GetCharacterWindow();
             window.imgFace.spriteName = "face_navi";
-            List<CharacterMessageWindow.Message> message57 = new List<CharacterMessageWindow.Message>();
-            // The list is named message57 but loads message 58.
-            message57 = CharacterMessageWindow.GetMessage(58, () =>
+            List<CharacterMessageWindow.Message> message58 = new List<CharacterMessageWindow.Message>();
+            message58 = CharacterMessageWindow.GetMessage(58, () =>
             {
                 var arrow = SingletonMonoBehaviour<TutorialManager>.Instance.GetArrow(0);
                 arrow.Position = new Vector2(-240, -256);
                 arrow.Rotation = -45;
                 window.Close();
             });
-            window.AddMessages(message57);
+            window.AddMessages(message58);
             window.Open();
         }
         return true;

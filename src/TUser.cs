@@ -99,7 +99,7 @@ public class TUser : DataModel
     }
 
     /// <summary>
-    /// The base limit plus TItem.MemoryItemNum; with no uuid stored the base limit is 8.
+    /// The base limit plus TItem.MemoryItemNum; with no memory_limit stored the base limit is 8.
     /// </summary>
     public int MemoryLimitPlus
     {

@@ -343,11 +343,10 @@ public class TitleDefaultScene : BaseSceneObject
 			reqType.Add(APIManager.PlayerDatas.PLAY_POINT);
 			// The same array is sent and parsed, so the parsed categories match the requested
 			// ones.
-			List<APIManager.PlayerDatas> type = reqType;
 
 			BlackPanelManager.Instance.progressSprite.gameObject.SetActive(true);
 			PlayerDataSynchronizer.Instance.AddRequest((success) => {
-				if (PlayerDataSynchronizer.Instance.ParsePlayerJsonData(success, type.ToArray())) {
+				if (PlayerDataSynchronizer.Instance.ParsePlayerJsonData(success, reqType.ToArray())) {
 					BlackPanelManager.Instance.progressSprite.gameObject.SetActive(false);
 					Positive();
 				} else {
@@ -364,7 +363,7 @@ public class TitleDefaultScene : BaseSceneObject
 			}, (failed) => {
 				BlackPanelManager.Instance.progressSprite.gameObject.SetActive(false);
 				Negative();
-			}, type.ToArray());
+			}, reqType.ToArray());
 		}
 	}
 

@@ -121,7 +121,7 @@ public class TitleLoadingScene : BaseSceneObject
 		// マスターデータかアセットバンドルかで処理分け
 		if (IsMasterDataLoading) {
 			loadedCount = MasterDataUpdater.Instance.LoadingCount;
-			imgLoadingBar.fillAmount = (float)loadedCount / Mathf.Max(1f, maxCount);
+			imgLoadingBar.fillAmount = loadedCount / Mathf.Max(1f, maxCount);
 		} else if (IsAssetBundleLoading) {
 			loadedCount = SingletonMonoBehaviour<AssetBundleManager>.Instance.NowLoadingFileSize;
 			// During bundle loading, the bar follows the manager's progress, while the percentage

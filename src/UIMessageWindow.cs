@@ -22,15 +22,15 @@ public class UIMessageWindow : MonoBehaviour
     private bool isVoice;
     public GameObject objVoice;
 
-    /// <summary>
-    /// IsShow is true in every state except Idle and Finish, including the voice wait.
-    /// </summary>
     public bool IsIdle { get { return fsm.ActiveStateName.Equals("Idle"); } }
 
     public bool IsFinished { get { return fsm.ActiveStateName.Equals("Finish"); } }
 
     public bool IsWait { get { return fsm.ActiveStateName.Equals("SetTypeWriter"); } }
 
+    /// <summary>
+    /// IsShow is true in every state except Idle and Finish, including the voice wait.
+    /// </summary>
     public bool IsShow { get { return !IsIdle && !IsFinished; } }
 
     public bool IsEmpty { get { return (message.Count < 1); } }
