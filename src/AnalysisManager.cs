@@ -128,40 +128,40 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 	{
 		// NON_NUMBER is 1, so events tagged with it count occurrences rather than carry a measured
 		// value.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CHARAHCTER, "キャラクター選択回数", chara.Master.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CHARAHCTER, "選択時信頼レベル", chara.Master.CharacterName, (long)chara.IntimacyLevel);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CHARAHCTER, "キャラクター選択回数", chara.Master.CharacterName, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CHARAHCTER, "選択時信頼レベル", chara.Master.CharacterName, chara.IntimacyLevel);
 	}
 
 	public void PhotoSessionStart(MCut cut)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット選択回数", cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "ノーマル/スペシャル選択回数", cut.IsNormal ? "ノーマル" : "スペシャル", (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット選択回数", cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "ノーマル/スペシャル選択回数", cut.IsNormal ? "ノーマル" : "スペシャル", AnalysisManager.Number.NON_NUMBER);
 		// The value is the memory limit including item bonuses at the moment the session starts.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "撮影開始時メモリ最大値", cut.AnalizeString, (long)SingletonMonoBehaviour<UserDataManager>.Instance.User.MemoryLimitPlus);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "撮影キャラクター", cut.Character.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "撮影開始時メモリ最大値", cut.AnalizeString, SingletonMonoBehaviour<UserDataManager>.Instance.User.MemoryLimitPlus);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "撮影キャラクター", cut.Character.CharacterName, AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void PhotoSessionEnd(MCut cut, int shotNum, int lv1, int lv2, int lv3, int lv4, int good, int normal, int bad, int excelent, int critical, int pleasure, int positive, int memory, int dkdkLevel, int dkdkpoint, bool isNormalEnd, int time)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "撮影枚数", cut.AnalizeString, (long)shotNum);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "レベル1撮影枚数", cut.AnalizeString, (long)lv1);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "レベル2撮影枚数", cut.AnalizeString, (long)lv2);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "レベル3撮影枚数", cut.AnalizeString, (long)lv3);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "レベルMAX撮影枚数", cut.AnalizeString, (long)lv4);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "GOOD", cut.AnalizeString, (long)good);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "NORMAL", cut.AnalizeString, (long)normal);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "BAD", cut.AnalizeString, (long)bad);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "EXCELENT", cut.AnalizeString, (long)excelent);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "クリティカル回数", cut.AnalizeString, (long)critical);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "撮影枚数", cut.AnalizeString, shotNum);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "レベル1撮影枚数", cut.AnalizeString, lv1);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "レベル2撮影枚数", cut.AnalizeString, lv2);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "レベル3撮影枚数", cut.AnalizeString, lv3);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "レベルMAX撮影枚数", cut.AnalizeString, lv4);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "GOOD", cut.AnalizeString, good);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "NORMAL", cut.AnalizeString, normal);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "BAD", cut.AnalizeString, bad);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "EXCELENT", cut.AnalizeString, excelent);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "クリティカル回数", cut.AnalizeString, critical);
 		// The action name depends on how the session ended, so normal and forced endings are
 		// counted as separate actions with a value of 1.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, (!isNormalEnd) ? "強制終了回数" : "通常終了回数", cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "最終Pleasure", cut.AnalizeString, (long)pleasure);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "最終Positive", cut.AnalizeString, (long)positive);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "メモリ購入数", cut.AnalizeString, (long)memory);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "ドキドキレベル", cut.AnalizeString, (long)dkdkLevel);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "ドキドキポイント", cut.AnalizeString, (long)dkdkpoint);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "撮影時間", cut.AnalizeString, (long)time);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, (!isNormalEnd) ? "強制終了回数" : "通常終了回数", cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "最終Pleasure", cut.AnalizeString, pleasure);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "最終Positive", cut.AnalizeString, positive);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "メモリ購入数", cut.AnalizeString, memory);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "ドキドキレベル", cut.AnalizeString, dkdkLevel);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "ドキドキポイント", cut.AnalizeString, dkdkpoint);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "撮影時間", cut.AnalizeString, time);
 	}
 
 	public void PhotoSessionShotScale(MCut cut, float scale)
@@ -169,83 +169,83 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		// The float scale is sent as an integer percentage, because event values are whole
 		// numbers. For example, 1.25 becomes 125, and 0.004 rounds to 0.
 		int scalePercent = Mathf.RoundToInt(scale * 100f);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "撮影時拡大率", cut.AnalizeString, (long)scalePercent);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "撮影時拡大率", cut.AnalizeString, scalePercent);
 	}
 
 	public void PhotoSessionShotMoodPoint(MCut cut, MMoodPoint mood)
 	{
 		// The mood point id is appended to the cut string in the label, so each pairing of cut and
 		// mood point is counted separately.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "選択ムードポイント", cut.AnalizeString + ":" + mood.Id.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "Pleasure変化値", cut.AnalizeString, (long)mood.Pleasure);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "Positive変化値", cut.AnalizeString, (long)mood.Positive);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "選択ムードポイント", cut.AnalizeString + ":" + mood.Id.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "Pleasure変化値", cut.AnalizeString, mood.Pleasure);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "Positive変化値", cut.AnalizeString, mood.Positive);
 	}
 
 	public void PhotoSessionShotCriticalPoint(MCut cut, MCritical critical, int dkdkLevel)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "クリティカル発動時ドキドキレベル", cut.AnalizeString, (long)dkdkLevel);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "クリティカル発動時ドキドキレベル", cut.AnalizeString, dkdkLevel);
 		// The critical id is appended to the cut label in the same way, so each pairing of cut and
 		// critical is counted separately.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "発動クリティカルID", cut.AnalizeString + ":" + critical.Id.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PHOTO_SESSION, "発動クリティカルID", cut.AnalizeString + ":" + critical.Id.ToString(), AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void TrainingStart(TCharacter character)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "トレーニング回数", character.Master.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "トレーニング回数", character.Master.CharacterName, AnalysisManager.Number.NON_NUMBER);
 		// The memory figure is placed in the label as text, not in the value, so each distinct
 		// memory amount becomes its own label.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "開始時メモリ数", SingletonMonoBehaviour<UserDataManager>.Instance.User.MemoryLimit.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "開始時メモリ数（含アイテム補正）", SingletonMonoBehaviour<UserDataManager>.Instance.User.MemoryLimitPlus.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "開始時メモリ数", SingletonMonoBehaviour<UserDataManager>.Instance.User.MemoryLimit.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "開始時メモリ数（含アイテム補正）", SingletonMonoBehaviour<UserDataManager>.Instance.User.MemoryLimitPlus.ToString(), AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void TrainingBad(MTraining master, int combo)
 	{
 		// Training failure details are sent as stringified labels with a value of 1. Reports
 		// therefore show a distribution over settings rather than sums.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時コンボ数", combo.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時トレーニングID", master.Id.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時難易度", master.Difficulty.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時アイコン数", master.IconNum.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時色数", master.ColorNum.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MinTime", master.MinSeconds.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MaxTime", master.MaxSeconds.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MinSize", master.MinSize.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MaxSize", master.MaxSize.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時コンボ数", combo.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時トレーニングID", master.Id.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時難易度", master.Difficulty.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時アイコン数", master.IconNum.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時色数", master.ColorNum.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MinTime", master.MinSeconds.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MaxTime", master.MaxSeconds.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MinSize", master.MinSize.ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "失敗時MaxSize", master.MaxSize.ToString(), AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void TrainingEnd(MCharacter chara, int pp, int good, int bad, int combo, int time, int memory, bool isFinish)
 	{
 		// Points gained are reported as 0 unless the training finished, so sessions that ended
 		// partway add no points.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "取得撮影ポイント", chara.CharacterName, (long)((!isFinish) ? 0 : pp));
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "GOOD数", chara.CharacterName, (long)good);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "BAD数", chara.CharacterName, (long)bad);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "MAXコンボ", chara.CharacterName, (long)combo);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "取得撮影ポイント", chara.CharacterName, (!isFinish) ? 0 : pp);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "GOOD数", chara.CharacterName, good);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "BAD数", chara.CharacterName, bad);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "MAXコンボ", chara.CharacterName, combo);
 		// This event repeats the combo as a label with a value of 1, so a per-combo histogram sits
 		// alongside the per-character value above.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "最大MAXコンボ", combo.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "最大MAXコンボ", combo.ToString(), AnalysisManager.Number.NON_NUMBER);
 		// Taps are taken as good plus bad. Any tap that falls in neither count is not included.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "タップ回数", chara.CharacterName, (long)(good + bad));
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "タップ回数", chara.CharacterName, (good + bad));
 		// The tap total is sent as the label in the same way, which gives a histogram of taps per
 		// session.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "最大タップ回数", (good + bad).ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "滞在時間", chara.CharacterName, (long)time);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "メモリ増加数", memory.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "最大タップ回数", (good + bad).ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "滞在時間", chara.CharacterName, time);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, "メモリ増加数", memory.ToString(), AnalysisManager.Number.NON_NUMBER);
 		string eventAction = (!isFinish) ? "途中終了回数" : "通常終了回数";
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, eventAction, chara.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TRAINING, eventAction, chara.CharacterName, AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void PresentStart(TCharacter character)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "プレゼント遷移回数", character.Master.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "プレゼント開始時信頼レベル", character.Master.CharacterName, (long)character.IntimacyLevel);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "プレゼント開始時信頼ポイント", character.Master.CharacterName, (long)character.IntimacyPoint);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "プレゼント遷移回数", character.Master.CharacterName, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "プレゼント開始時信頼レベル", character.Master.CharacterName, character.IntimacyLevel);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "プレゼント開始時信頼ポイント", character.Master.CharacterName, character.IntimacyPoint);
 	}
 
 	public void DoPresent(MItem item, int intimacyPoint, MPresent result, MCharacter chara)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "アイテム別プレゼント回数", item.ItemName, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "アイテム別信頼ポイント上昇値", item.ItemName, (long)intimacyPoint);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "アイテム別プレゼント回数", item.ItemName, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "アイテム別信頼ポイント上昇値", item.ItemName, intimacyPoint);
 		// The action starts empty and is set only when the result is good, normal or bad.
 		string eventAction = string.Empty;
 		if (result.IsGood)
@@ -260,50 +260,50 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		{
 			eventAction = "アイテム別BAD回数";
 		}
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, eventAction, item.ItemName, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, eventAction, item.ItemName, AnalysisManager.Number.NON_NUMBER);
 		// The item name is used as the action and the character as the label. This builds a matrix
 		// of which items went to which characters.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, item.ItemName, chara.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, item.ItemName, chara.CharacterName, AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void PresentEnd(MCharacter chara, int levelUp, int pointUp, int good, int normal, int bad, int time)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "信頼レベル上昇値", chara.CharacterName, (long)levelUp);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "信頼ポイント上昇値", chara.CharacterName, (long)pointUp);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "GOOD回数", chara.CharacterName, (long)good);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "NORMAL回数", chara.CharacterName, (long)normal);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "BAD回数", chara.CharacterName, (long)bad);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "滞在時間", chara.CharacterName, (long)time);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "信頼レベル上昇値", chara.CharacterName, levelUp);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "信頼ポイント上昇値", chara.CharacterName, pointUp);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "GOOD回数", chara.CharacterName, good);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "NORMAL回数", chara.CharacterName, normal);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "BAD回数", chara.CharacterName, bad);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "滞在時間", chara.CharacterName, time);
 		// The gift count is the sum of the three result counts passed in, not a separate counter.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "プレゼント回数", chara.CharacterName, (long)(good + normal + bad));
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PRESENT, "プレゼント回数", chara.CharacterName, (good + normal + bad));
 	}
 
 	public void BuyItem(MItemSet itemSet, string scene)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム別購入回数", itemSet.SetName, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム別消費GT", itemSet.SetName, (long)itemSet.Price);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム購入シーン", scene, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム別購入回数", itemSet.SetName, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム別消費GT", itemSet.SetName, itemSet.Price);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム購入シーン", scene, AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void ConsumeItem(TItem item, string scene)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム使用シーン", scene, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム使用シーン", scene, AnalysisManager.Number.NON_NUMBER);
 		// The label joins the item name and the id with "ID=" and no separator before it. For
 		// example, a name "X" and id 5 produce "XID=5".
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム消費数", item.Master.ItemName + "ID=" + item.ItemId, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.ITEM, "アイテム消費数", item.Master.ItemName + "ID=" + item.ItemId, AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void BuyGT(MPurchaseItems item, string scene)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "シーン別購入GT", scene, (long)item.Money);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "商品別購入GT", item.ProductName, (long)item.Money);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "商品別収入", item.ProductName, (long)item.Price);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "シーン別購入GT", scene, item.Money);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "商品別購入GT", item.ProductName, item.Money);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "商品別収入", item.ProductName, item.Price);
 	}
 
 	public void ConsumeGT(string consumeType, string scene, int price)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "行動別消費GT", consumeType, (long)price);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "シーン別消費GT", scene, (long)price);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "行動別消費GT", consumeType, price);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GT, "シーン別消費GT", scene, price);
 	}
 
 	public void GachaExecute(MGacha gacha, bool isMoney)
@@ -313,13 +313,13 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		// cases.
 		if (isMoney)
 		{
-			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA, "ガチャ別消費GT", gacha.Id.ToString(), (long)gacha.Price);
+			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA, "ガチャ別消費GT", gacha.Id.ToString(), gacha.Price);
 		}
 		else
 		{
-			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA, "ガチャ別消費ガチャポイント", gacha.Id.ToString(), (long)gacha.GachaPoint);
+			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA, "ガチャ別消費ガチャポイント", gacha.Id.ToString(), gacha.GachaPoint);
 		}
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA, "ガチャ別実行回数", gacha.Id.ToString(), (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA, "ガチャ別実行回数", gacha.Id.ToString(), AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void UnlockCut(MCut cut, string scene, int consumeGT, int consumePP, int consumeGP)
@@ -328,36 +328,36 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 		// number this unlock brings the total to. For example, with 4 cuts already unlocked the
 		// label is "5". If the caller adds the cut before calling, the label comes out one too
 		// high.
-		this.LogEvent(AnalysisManager.StringCategory.CUT, "カット解放数", (SingletonMonoBehaviour<UserDataManager>.Instance.UnlockedCut.Count + 1).ToString(), (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SITUATION, "シチュエーション別カット解放数", cut.Situation.SituationName + ":" + cut.SituationId, (long)AnalysisManager.Number.NON_NUMBER);
+		this.LogEvent(AnalysisManager.StringCategory.CUT, "カット解放数", (SingletonMonoBehaviour<UserDataManager>.Instance.UnlockedCut.Count + 1).ToString(), AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SITUATION, "シチュエーション別カット解放数", cut.Situation.SituationName + ":" + cut.SituationId, AnalysisManager.Number.NON_NUMBER);
 		// The situation name and id form part of the action itself, so each situation gets its own
 		// action that lists its unlocked cuts.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SITUATION, cut.Situation.SituationName + ":" + cut.SituationId + ":解放カット", cut.CutName, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット別解放数", cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SITUATION, cut.Situation.SituationName + ":" + cut.SituationId + ":解放カット", cut.CutName, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット別解放数", cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
 		// Each cost is logged only when it is positive, so a free unlock or one paid in a single
 		// currency sends no zero-valued events for the other currencies.
 		if (consumeGT > 0)
 		{
-			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット別解放時消費GT", cut.AnalizeString, (long)consumeGT);
+			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット別解放時消費GT", cut.AnalizeString, consumeGT);
 		}
 		if (consumePP > 0)
 		{
-			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット別解放時消費撮影ポイント", cut.AnalizeString, (long)consumePP);
+			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット別解放時消費撮影ポイント", cut.AnalizeString, consumePP);
 		}
 		if (consumeGP > 0)
 		{
-			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット別解放時消費ガチャポイント", cut.AnalizeString, (long)consumeGP);
+			SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.CUT, "カット別解放時消費ガチャポイント", cut.AnalizeString, consumeGP);
 		}
 	}
 
 	public void UserPlayPointItem(MPlayPoint playpoint, string scene)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PLAY_POINT, "回復アイテム使用シーン", playpoint.Action, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PLAY_POINT, "回復アイテム使用シーン", playpoint.Action, AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void ConsumePlayPoint(MPlayPoint playpoint)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PLAY_POINT, "行動ポイント使用", playpoint.Action, (long)playpoint.ConsumePoint);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.PLAY_POINT, "行動ポイント使用", playpoint.Action, playpoint.ConsumePoint);
 	}
 
 	/// <summary>
@@ -416,46 +416,46 @@ public class AnalysisManager : SingletonMonoBehaviour<AnalysisManager>
 			mouthEmotionAction += "誘";
 			break;
 		}
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "選択キャラクター一覧", photo.Character.Master.CharacterName, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "選択シチュエーション一覧", photo.Cut.Situation.SituationName, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "選択カット一覧", photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "選択キャラクター一覧", photo.Character.Master.CharacterName, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "選択シチュエーション一覧", photo.Cut.Situation.SituationName, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "選択カット一覧", photo.Cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
 		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "カット別ドキドキレベル", photo.Cut.AnalizeString, photo.DkdkLevel);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eyeEmotionAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, mouthEmotionAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, cheeksAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eyeAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, mouthAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, burstAction, photo.Cut.AnalizeString, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eyeEmotionAction, photo.Cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, mouthEmotionAction, photo.Cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, cheeksAction, photo.Cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, eyeAction, photo.Cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, mouthAction, photo.Cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, burstAction, photo.Cut.AnalizeString, AnalysisManager.Number.NON_NUMBER);
 		// Zoom is turned into a whole percentage in the same way as PhotoSessionShotScale.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "カット別拡大率", photo.Cut.AnalizeString, (long)Mathf.RoundToInt(photo.ZoomValue * 100f));
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "カット別ファン数", photo.Cut.AnalizeString, (long)photo.Point);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "カット別拡大率", photo.Cut.AnalizeString, Mathf.RoundToInt(photo.ZoomValue * 100f));
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(category, "カット別ファン数", photo.Cut.AnalizeString, photo.Point);
 	}
 
 	public void GetGachaPoint(string action, int point)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA_POINT, "行動別ガチャポイント取得量", action, (long)point);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA_POINT, "行動別ガチャポイント取得量", action, point);
 	}
 
 	public void ConsumeGachaPoint(int gachaId, int point)
 	{
 		// The gacha id is placed after "ガチャID=" in the label, so each gacha's consumption is
 		// tracked on its own label.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA_POINT, "ガチャポイント消費量", "ガチャID=" + gachaId, (long)point);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.GACHA_POINT, "ガチャポイント消費量", "ガチャID=" + gachaId, point);
 	}
 
 	public void ExecuteSerialCode(string text)
 	{
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SERIAL_CODE, "入力シリアルコード", text, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.SERIAL_CODE, "入力シリアルコード", text, AnalysisManager.Number.NON_NUMBER);
 	}
 
 	public void Tweet(int count, int gachaPoint)
 	{
 		// The label is the COUNT text followed by the number of tweet ids the user has stored. The
 		// count and gacha point parameters are not used in this label.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TWEET, "ツイート回数", AnalysisManager.StringLabel.COUNT + ":" + SingletonMonoBehaviour<UserDataManager>.Instance.User.TweetId.Count, (long)AnalysisManager.Number.NON_NUMBER);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TWEET, "ツイート回数", AnalysisManager.StringLabel.COUNT + ":" + SingletonMonoBehaviour<UserDataManager>.Instance.User.TweetId.Count, AnalysisManager.Number.NON_NUMBER);
 		// The points earned appear both as the label and as the value, which allows both a
 		// distribution and a sum.
-		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TWEET, "取得ガチャポイント", gachaPoint.ToString(), (long)gachaPoint);
+		SingletonMonoBehaviour<AnalysisManager>.Instance.LogEvent(AnalysisManager.StringCategory.TWEET, "取得ガチャポイント", gachaPoint.ToString(), gachaPoint);
 	}
 
 	/// <summary>
